@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BrivaRix.UI
+{
+    public class SaveLevelButton : UIButton
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class CharacterSelectOnStartScript : MonoBehaviour
+{
+    [SerializeField] GameObject characterPopup;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // The -1 default marks that no character has been saved yet; the popup stays up until one
+        // is.
+        int testNumber = PlayerPrefs.GetInt("CharacterGender", -1);
+
+        if(testNumber >= 0 )
+        {
+            characterPopup.SetActive(false);
+        }
+    }
+}
