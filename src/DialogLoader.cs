@@ -1,16 +1,7 @@
 using UnityEngine;
 using System;
-using SimpleJSON;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-
-[Serializable]
-public class LevelDialogData
-{
-    public string Dialogue;
-    public string Side;
-}
-
 
 /// <summary>
 /// Plays the lines from Resources Dialogue/Level_NN (or Dialogue/End), one segment per

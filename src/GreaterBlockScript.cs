@@ -750,7 +750,7 @@ public class GreaterBlockScript : MonoBehaviour
                     if (!isPlayingSfx)
                     {
                         isPlayingSfx = true;
-                        FenmefenSound.Play(pull);
+                        MundoSound.Play(pull);
                     }
                 }
                 else
@@ -758,7 +758,7 @@ public class GreaterBlockScript : MonoBehaviour
                     if (!isPlayingSfx)
                     {
                         isPlayingSfx = true;
-                        FenmefenSound.Play(push);
+                        MundoSound.Play(push);
                     }
                 }
                 transform.position = Vector3.Lerp(transform.position, lastKnownPosition, speed * Time.deltaTime);

@@ -48,11 +48,11 @@ public class LaserPlatformScript : BlockScript
         {
             localPos.y = 0.85f;
             transform.localPosition = localPos;
-            lastPlayedAC = FenmefenSound.Play(stepOnSwitch);
+            lastPlayedAC = MundoSound.Play(stepOnSwitch);
         }
         else
         {
-            lastPlayedAC = FenmefenSound.Play(stepOffSwitch);
+            lastPlayedAC = MundoSound.Play(stepOffSwitch);
             // Lowering waits 0.2 seconds so the release sound leads the motion; the lambda
             // captures a copy of localPos with y set to 0.
             Delay(0.2f, () => 

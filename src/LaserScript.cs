@@ -490,10 +490,12 @@ public class LaserScript : BlockScript
 
     public void TurnLineRendererInvisible()
     {
+        lineRenderer.enabled = false;
     }
 
     public void TurnLineRendererVisible()
     {
+        lineRenderer.enabled = true;
     }
 
     /// <summary>

@@ -16,6 +16,18 @@ public class NewControlsScript : MonoBehaviour
         MoveableObjectDetectedOnExit
     }
 
+    /// <summary>
+    /// Push and pull directions, numbered as GreaterBlockScript.MoveGreaterBlock reads them: 1 is
+    /// +x, 2 is -x, 3 is +z and 0 is -z.
+    /// </summary>
+    public enum Direction
+    {
+        BACKWARD = 0,
+        RIGHT,
+        LEFT,
+        FORWARD
+    }
+
     [SerializeField]
     private float timeToTouchHoldDefaultValue;
     public Vector3 screenPoint;

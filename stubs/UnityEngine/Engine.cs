@@ -77,7 +77,7 @@ namespace UnityEngine
         /// <summary>Destroys every object, stops every routine and clears time, input and saved-data caches.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
+            foreach (GameObject g in objects.Where(g => (object)g.transform.parent == null).ToList()) DestroyNow(g);
             objects.Clear();
             coroutines.Clear();
             pendingAwake.Clear();
@@ -389,6 +389,26 @@ namespace UnityEngine
                 && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t);
         }
 
+        /// <summary>As Unity's serializer does, fills serialized fields left null: strings with "",
+        /// arrays and lists with empty ones, serializable classes with new instances.</summary>
+        internal static void InitSerialized(object obj, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(obj.GetType()))
+            {
+                if (f.GetValue(obj) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(obj, "");
+                else if (t.IsArray) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
+                else if ((IsSerializableClass(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t)) && !t.IsAbstract && depth < 7)
+                {
+                    object value = Activator.CreateInstance(t, true);
+                    InitSerialized(value, depth + 1);
+                    f.SetValue(obj, value);
+                }
+            }
+        }
+
         private static readonly object Skip = new object();
 
         private static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
@@ -460,7 +480,7 @@ namespace UnityEngine
 
         internal static void QueueUnload(SceneData scene)
         {
-            foreach (GameObject g in objects.Where(g => g.sceneData == scene && g.transform.parent == null).ToList()) Destroy(g, 0);
+            foreach (GameObject g in objects.Where(g => g.sceneData == scene && (object)g.transform.parent == null).ToList()) Destroy(g, 0);
         }
 
         private static void ProcessLoads()
@@ -470,7 +490,7 @@ namespace UnityEngine
                 load.frames++;
                 if (!load.allowSceneActivation) continue;
                 pendingLoads.Remove(load);
-                foreach (GameObject g in objects.Where(g => g.sceneData != dontDestroyScene && g.sceneData != null && g.transform.parent == null).ToList())
+                foreach (GameObject g in objects.Where(g => g.sceneData != dontDestroyScene && g.sceneData != null && (object)g.transform.parent == null).ToList())
                     DestroyNow(g);
                 pendingDestroy.RemoveAll(d => Object.IsNull(d.obj));
                 loadedScenes.Clear();
@@ -604,7 +624,7 @@ namespace UnityEngine.SceneManagement
         public GameObject[] GetRootGameObjects()
         {
             Engine.SceneData d = data;
-            return Engine.objects.Where(g => g.sceneData == d && g.transform.parent == null).ToArray();
+            return Engine.objects.Where(g => g.sceneData == d && (object)g.transform.parent == null).ToArray();
         }
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }

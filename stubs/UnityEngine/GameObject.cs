@@ -33,7 +33,7 @@ namespace UnityEngine
         public bool activeSelf { get { return _activeSelf; } }
         /// <summary>Active itself and all its parents; a prefab that is in no scene is never active.</summary>
         public bool activeInHierarchy { get { return sceneData != null && ActiveChain; } }
-        internal bool ActiveChain { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.ActiveChain); } }
+        internal bool ActiveChain { get { return _activeSelf && ((object)_transform.parent == null || _transform.parent.gameObject.ActiveChain); } }
         public Scene scene { get { return new Scene(sceneData); } }
         public GameObject gameObject { get { return this; } }
 
@@ -73,6 +73,7 @@ namespace UnityEngine
                 return _transform;
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(c, 0);
             Attach(c);
             Engine.Added(c);
             return c;
@@ -146,7 +147,7 @@ namespace UnityEngine
             _localScale = t._localScale;
             if (!relink) return;
             _parent = t._parent;
-            if (_parent != null) _parent.children[_parent.children.IndexOf(t)] = this;
+            if ((object)_parent != null) _parent.children[_parent.children.IndexOf(t)] = this;
             children.AddRange(t.children);
             foreach (Transform c in children) c._parent = this;
         }
@@ -158,16 +159,16 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
-            set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+            get { return (object)_parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+            set { _localPosition = (object)_parent == null ? value : _parent.InverseTransformPoint(value); }
         }
         public Quaternion rotation
         {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+            get { return (object)_parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            set { _localRotation = (object)_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
+        public Vector3 lossyScale { get { return (object)_parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
@@ -175,11 +176,11 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
-            return _parent == null ? local : _parent.TransformPoint(local);
+            return (object)_parent == null ? local : _parent.TransformPoint(local);
         }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
-            Vector3 inParent = _parent == null ? p : _parent.InverseTransformPoint(p);
+            Vector3 inParent = (object)_parent == null ? p : _parent.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
@@ -187,14 +188,14 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
+        public Transform root { get { return (object)_parent == null ? this : _parent.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         internal void AttachQuietly(Transform newParent)
         {
-            if (_parent != null) _parent.children.Remove(this);
+            if ((object)_parent != null) _parent.children.Remove(this);
             _parent = newParent;
             newParent.children.Add(this);
         }
@@ -205,14 +206,14 @@ namespace UnityEngine
             Vector3 p = position, s = lossyScale;
             Quaternion r = rotation;
             List<GameObject> before = Engine.Hierarchy(gameObject).Where(g => g.activeInHierarchy).ToList();
-            if (_parent != null) _parent.children.Remove(this);
+            if ((object)_parent != null) _parent.children.Remove(this);
             _parent = newParent;
-            if (_parent != null) _parent.children.Add(this);
+            if ((object)_parent != null) _parent.children.Add(this);
             if (worldPositionStays)
             {
                 position = p;
                 rotation = r;
-                Vector3 ps = _parent == null ? Vector3.one : _parent.lossyScale;
+                Vector3 ps = (object)_parent == null ? Vector3.one : _parent.lossyScale;
                 _localScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
             }
             Engine.ParentChanged(gameObject, before);

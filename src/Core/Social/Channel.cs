@@ -1,0 +1,9 @@
+namespace Core.Social
+{
+    public enum Channel
+    {
+        INTERNAL,
+        FACEBOOK,
+        GOOGLE
+    }
+}
