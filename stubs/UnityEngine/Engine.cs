@@ -113,6 +113,9 @@ namespace UnityEngine
 
         // ---- the frame loop ---------------------------------------------------------------------
 
+        /// <summary>True while a routine runs, a web request is out or a scene load waits.</summary>
+        public static bool Busy { get { return coroutines.Any(c => !c.done) || AsyncOperation.pendingRequests > 0 || pendingLoads.Count > 0; } }
+
         /// <summary>Runs frames: Start, Update, routines, tweens, LateUpdate, end of frame, destroys, loads.</summary>
         public static void Step(int frames = 1)
         {
