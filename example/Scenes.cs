@@ -15,7 +15,7 @@ namespace Example
             Engine.RegisterScene("LevelSelect", 0, LevelSelectScene.Build);
             Engine.RegisterScene("Stage", 1, StageScene.Build);
             Engine.RegisterScene("CustomLevel", 2, CustomLevelScene.Build);
-            TilePrefabs.Register();
+            Tiles.Register();
         }
     }
 

@@ -42,7 +42,7 @@ namespace Example
             List<string> texts = new List<string>();
             foreach (Graphic g in Object.FindObjectsOfType<Graphic>())
             {
-                if (!g.enabled || g.color.a <= 0.01f) continue;
+                if (!g.enabled || g.color.a <= 0.01f || Hidden(g.transform.parent)) continue;
                 if (g is Text t && t.text.Length > 0 && !(t.transform.parent != null && t.transform.parent.GetComponent<Button>() != null))
                     texts.Add(t.name + ": \"" + t.text.Replace("\n", " / ") + "\"");
                 if (g is TMP_Text m && m.text.Length > 0)
@@ -70,6 +70,17 @@ namespace Example
             for (; errorsShown < Engine.errors.Count; errorsShown++)
                 s.AppendLine("error: " + Engine.errors[errorsShown].Split('\n')[0]);
             return s.ToString().TrimEnd();
+        }
+
+        /// <summary>A text on a fully transparent image is not seen.</summary>
+        private static bool Hidden(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                Graphic g = t.GetComponent<Graphic>();
+                if (g != null && g.color.a <= 0.01f) return true;
+            }
+            return false;
         }
 
         private static void Board(Tilemap map, StringBuilder s)
