@@ -137,7 +137,7 @@ namespace UnityEngine
             while (!condition())
             {
                 if (Time.time >= end) return false;
-                if (AsyncOperation.pendingRequests > 0) System.Threading.Thread.Sleep(2);
+                if (AsyncOperation.pendingRequests > 0) System.Threading.Thread.Sleep(5);
                 Frame();
             }
             return true;
