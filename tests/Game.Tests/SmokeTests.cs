@@ -1,0 +1,17 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SmokeTests
+    {
+        [Fact]
+        public void EveryScenesBuilds()
+        {
+            foreach (string scene in Example.Scenes.Names)
+            {
+                Play.Start(scene);
+                Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            }
+        }
+    }
+}
