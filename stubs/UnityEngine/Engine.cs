@@ -16,11 +16,13 @@ namespace UnityEngine
         {
             public string name;
             public int buildIndex = -1;
+            public bool loaded = true;
         }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+        /// <summary>The scenes loaded, and those being loaded (not loaded yet) behind them.</summary>
         internal static readonly List<SceneData> loadedScenes = new List<SceneData>();
         internal static SceneData activeScene;
         private static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
@@ -456,6 +458,7 @@ namespace UnityEngine
         internal sealed class SceneLoad : AsyncOperation
         {
             public string name;
+            public SceneData scene;
             public int frames;
             public bool loaded;
             public override bool isDone { get { return loaded; } }
@@ -477,6 +480,8 @@ namespace UnityEngine
                 return null;
             }
             SceneLoad load = new SceneLoad { name = name, allowSceneActivation = allowActivation };
+            load.scene = new SceneData { name = name, buildIndex = sceneDefinitions[name].index, loaded = false };
+            loadedScenes.Add(load.scene);
             pendingLoads.Add(load);
             return load;
         }
@@ -496,9 +501,9 @@ namespace UnityEngine
                 foreach (GameObject g in objects.Where(g => g.sceneData != dontDestroyScene && g.sceneData != null && (object)g.transform.parent == null).ToList())
                     DestroyNow(g);
                 pendingDestroy.RemoveAll(d => Object.IsNull(d.obj));
-                loadedScenes.Clear();
-                activeScene = new SceneData { name = load.name, buildIndex = sceneDefinitions[load.name].index };
-                loadedScenes.Add(activeScene);
+                loadedScenes.RemoveAll(d => d.loaded);
+                activeScene = load.scene;
+                activeScene.loaded = true;
                 Build<object>(() => { sceneDefinitions[load.name].build(); return null; });
                 load.loaded = true;
             }
@@ -622,7 +627,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data?.name; } }
         public int buildIndex { get { return data?.buildIndex ?? -1; } }
-        public bool isLoaded { get { return data != null && Engine.loadedScenes.Contains(data); } }
+        public bool isLoaded { get { return data != null && data.loaded && Engine.loadedScenes.Contains(data); } }
         public bool IsValid() { return data != null; }
         public GameObject[] GetRootGameObjects()
         {

@@ -70,7 +70,7 @@ namespace Core.Social
             }
         }
 
-        private void FacebookLogin()
+        public void FacebookLogin()
         {
             var perms = new List<string>() { "public_profile", "email", "user_friends" };
             FB.LogInWithReadPermissions(perms, result =>
