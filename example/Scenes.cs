@@ -8,13 +8,14 @@ namespace Example
 {
     public static class Scenes
     {
-        public static readonly List<string> Names = new List<string> { "LevelSelect", "Stage", "CustomLevel" };
+        public static readonly List<string> Names = new List<string> { "LevelSelect", "Stage", "CustomLevel", "Intro" };
 
         public static void Register()
         {
             Engine.RegisterScene("LevelSelect", 0, LevelSelectScene.Build);
             Engine.RegisterScene("Stage", 1, StageScene.Build);
             Engine.RegisterScene("CustomLevel", 2, CustomLevelScene.Build);
+            Engine.RegisterScene("Intro", 3, IntroScene.Build);
             Tiles.Register();
         }
     }
