@@ -52,6 +52,7 @@ namespace Example
             Make.Set(audio, "musicOff", music[1]);
             Make.Set(audio, "soundOn", sound[0]);
             Make.Set(audio, "soundOff", sound[1]);
+            Make.Button("Login", options.transform, () => SocialManager.Instance.FacebookLogin(), "Log in");
             Make.Button("Logout", options.transform, SocialManager.Logout, "Log out");
 
             // System: screen kept awake, frame rate, the back key's quit prompt and the version.
@@ -87,6 +88,7 @@ namespace Example
             // What no screen shows: the camera's pan, the device settings, the sign-in and the saved character.
             Caption(canvas, "Status", () => "camera " + (Vector2)cam.transform.position + ", sleepTimeout " + Screen.sleepTimeout
                 + ", targetFrameRate " + Application.targetFrameRate + ", Facebook " + (FB.IsInitialized ? "initialised" : "off")
+                + (FB.IsLoggedIn ? ", logged in" : ", not logged in")
                 + ", character " + new[] { "none", "male", "female" }[PlayerPrefs.GetInt("CharacterGender", -1) + 1]);
         }
 
