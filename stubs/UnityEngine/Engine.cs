@@ -74,11 +74,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object, stops every routine and clears time, input and saved-data caches.</summary>
+        /// <summary>Destroys every scene object, stops every routine and clears time, input and saved-data caches.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in objects.Where(g => (object)g.transform.parent == null).ToList()) DestroyNow(g);
-            objects.Clear();
+            // Prefab assets (in no scene) stay, as their registered resources do.
+            foreach (GameObject g in objects.Where(g => g.sceneData != null && (object)g.transform.parent == null).ToList()) DestroyNow(g);
+            objects.RemoveAll(g => g.sceneData != null);
             coroutines.Clear();
             pendingAwake.Clear();
             pendingDestroy.Clear();
