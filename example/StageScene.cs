@@ -161,7 +161,7 @@ namespace Example
             Make.Button("Replay", popup.transform, switcher.ReloadScene, "Replay");
             Make.Button("Menu", popup.transform, () => switcher.SwitchScene("LevelSelect"), "Menu");
             // The last stage: Next leads to the final dialogue, not to another stage.
-            Make.Button("Next", popup.transform, dialog.FinalDialogue, "Next");
+            Make.Button("NextStage", popup.transform, dialog.FinalDialogue, "Next");
             View.Watch(popup, "score popup");
         }
 

@@ -804,9 +804,10 @@ public class GreaterBlockScript : MonoBehaviour
             }
         }
 
-        //reactivate link line
+        //reactivate the beams (also after a refused first step) and their link lines
         foreach (LaserScript laserScript in laserScripts)
         {
+            laserScript.SpreadLaser(laserScript.xPositionInGrid, laserScript.zPositionInGrid, laserScript.GetRotation(), true);
             laserScript.TurnLineRendererVisible();
         }
 

@@ -56,7 +56,7 @@ public class TrackPlayerScript : MonoBehaviour
             return;
         }
 
-        this.myRectTransform.anchoredPosition = WorldToCanvasPosition(canvas, myRectTransform, canvas.worldCamera, target.transform.position);
+        this.myRectTransform.anchoredPosition = WorldToCanvasPosition(canvas, canvasRectTransform, canvas.worldCamera, target.transform.position);
     }
 
     /// <summary>
