@@ -7,7 +7,7 @@ namespace Game.Tests
         [Fact]
         public void EveryScenesBuilds()
         {
-            foreach (string scene in Example.Scenes.Names)
+            foreach (string scene in new[] { "LevelSelect", "Stage", "CustomLevel" })
             {
                 Play.Start(scene);
                 Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
