@@ -74,11 +74,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object, stops every routine and clears time, input and saved-data caches.</summary>
+        /// <summary>Destroys every scene object (prefab assets stay, as Resources serves them), stops every routine and clears time, input and saved-data caches.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in objects.Where(g => (object)g.transform.parent == null).ToList()) DestroyNow(g);
-            objects.Clear();
+            foreach (GameObject g in objects.Where(g => g.sceneData != null && (object)g.transform.parent == null).ToList()) DestroyNow(g);
+            objects.RemoveAll(g => g.sceneData != null);
             coroutines.Clear();
             pendingAwake.Clear();
             pendingDestroy.Clear();
