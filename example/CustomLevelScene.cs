@@ -49,8 +49,7 @@ namespace Example
             manager.scorePanel = (CustomLevelScoreUI)loader.scoreUI;
             manager.levelListPanel = loader.levelListUI;
             manager.sceneSwitcher = switcher;
-            GameObject aids = Make.Obj("StartAids", null, typeof(ButtonNames));
-            aids.AddComponent<FreshPlayer>().ncs = camera.GetComponent<NewControlsScript>();
+            Make.Obj("StartAids", null, typeof(ButtonNames));
         }
 
         /// <summary>The custom level group: the list of levels with its rows and delete prompt, the
@@ -351,18 +350,4 @@ namespace Example
         }
     }
 
-    /// <summary>Not the game's: a workaround. NewControlsScript.playerScript keeps the first
-    /// "Player" it found until that object is destroyed, and TouchCamera asks for it every frame;
-    /// so it holds the editor's start tile, which is only hidden during a preview, and taps would
-    /// walk that hidden player. This drops the kept player once it is no longer active.</summary>
-    public class FreshPlayer : MonoBehaviour
-    {
-        public NewControlsScript ncs;
-
-        private void LateUpdate()
-        {
-            GameObject kept = (GameObject)Make.Get(ncs, "_playerGameObject");
-            if (kept != null && !kept.activeInHierarchy) Make.Set(ncs, "_playerGameObject", null);
-        }
-    }
 }

@@ -67,7 +67,9 @@ public class NewControlsScript : MonoBehaviour
     {
         get
         {
-            if (_playerGameObject == null)
+            // A player that is no longer active, such as the level editor's start tile during a
+            // preview, is looked up again.
+            if (_playerGameObject == null || !_playerGameObject.activeInHierarchy)
             {
                 _playerGameObject = GameObject.Find("Player");
             }

@@ -161,6 +161,8 @@ public class CustomLevelLoader : MonoBehaviour
 
         _loadedLevelObjects.Clear ();
         tileMap.ClearGrid ();
+        // Each level counts its own moves.
+        FindObjectOfType<ScoreScript> ().ResetMovesTaken ();
         levelSequencer.ResetSequencer ();
         // Puts the camera back to a fixed zoom on every reset.
         targetCamera.orthographicSize = 4.55f;

@@ -171,6 +171,9 @@ namespace BrivaRix.Utilities
         /// </summary>
         public void ToEditableAsset(LevelConfiguration levelConfiguration)
         {
+            // A pair's partner still pending from the palette is not placed while rebuilding.
+            _selectedChildObject = null;
+            _isChildActive = false;
             _levelConfiguration = levelConfiguration;
             TileList tileConfigList = JsonUtility.FromJson<TileList>(_levelConfiguration.groundConfigs);
             foreach (TileConfig tileConfig in tileConfigList.tiles)
