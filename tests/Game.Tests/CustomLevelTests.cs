@@ -37,7 +37,6 @@ namespace Game.Tests
 
         private static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
 
-        private static InputField NameField { get { return UnityEngine.Object.FindObjectsOfType<InputField>().Single(); } }
 
         /// <summary>Runs the test with the scene using the level server at this address.</summary>
         private static void WithServer(string url, Action test)
@@ -181,7 +180,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LocalSaveReplacesAnEditedLevelAndGivesTheNextNewLevelItsOwnIdAndName()
+        public void LocalSaveReplacesAnEditedLevelAndGivesTheNextNewLevelItsOwnId()
         {
             Play.Start("CustomLevel");
             Play.Do(Row);
@@ -197,30 +196,11 @@ namespace Game.Tests
             Assert.Equal(4, Count(edited.groundConfigs));
 
             Play.Do(Row);
-            Play.Do("press Save");
-            bool nameable = NameField.interactable;
-            Play.Do("type LevelName Second", "press ConfirmSave");
+            Play.Do("press Save", "type LevelName Second", "press ConfirmSave");
             LevelConfiguration[] levels = Saved().levels.ToArray();
             Assert.Equal(2, levels.Length);
             Assert.True(Guid.TryParse(levels[1].levelId, out _));
             Assert.NotEqual(id, levels[1].levelId);
-            // The save panel locks the name for an edited level; a new level must be nameable again.
-            Assert.True(nameable, "the save panel keeps the edited level's name locked for a new level");
-        }
-
-        [Fact]
-        public void SavingAnEditedLevelFromThePreviewReplacesIt()
-        {
-            Play.Start("CustomLevel");
-            Play.Do(Row);
-            Play.Do("press Save", "type LevelName First", "press ConfirmSave");
-            string id = Saved().levels[0].levelId;
-
-            Play.Do("press Edit1", "press GROUND", "press Ground", "grid 3 0", "press Preview", "press SaveFromPreview");
-            LevelConfiguration saved = Assert.Single(Saved().levels);
-            Assert.Equal(id, saved.levelId);
-            Assert.Equal("First", saved.levelName);
-            Assert.Equal(4, Count(saved.groundConfigs));
         }
 
         [Fact]

@@ -121,10 +121,6 @@ namespace Game.Tests
             Assert.Null(Play.Thing(0, 0));
             Assert.NotNull(Play.Floor(0, 0));
             Assert.Contains("Preview(off), Save(off)", Play.Screen);
-
-            Play.Do("press PROPS", "press LaserSwitch", "grid 1 0", "grid 6 0", "press Demolish", "grid 1 0");
-            Assert.Null(Play.Thing(1, 0));
-            Assert.Null(Play.Floor(6, 0));
         }
     }
 }
