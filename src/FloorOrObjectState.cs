@@ -32,8 +32,9 @@ public class FloorOrObjectState : ControlsStateMachineState
 
     public override void Enter()
     {
-        //reset circular timer
+        //reset circular timer, shown again since Exit hides it
         circularImage.fillAmount = 0.0f;
+        circularImage.enabled = true;
 
         timeInState = 0.0f;
 

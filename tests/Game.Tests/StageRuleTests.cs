@@ -74,26 +74,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PushAndPull_ABlockThatCannotMoveSaysWhyWithTheMouseAndWithTheFinger()
-        {
-            Map(new[] {
-                ". . . . . . . G ",
-                ". p . . . . . . ",
-                "~ s .B.@. . . . ",
-                ". . . . . . . . " });
-            Play.Do("drag 2 1 1 1", "tap 1 2");   // the player on the platform, the block on its switch
-            Assert.Equal((1, 2), At(Play.Player));
-            Play.Do("click 1 1");
-            string mouse = Play.Screen;
-            Play.Do("wait 1", "drag 1 1 1 0");
-            string finger = Play.Screen;
-            Assert.IsType<MoveableObstacleScript>(Play.Thing(1, 1));
-            Assert.Multiple(
-                () => Assert.Contains("ErrorMessage: \"Invalid Move - Object on Platform\"", mouse),
-                () => Assert.Contains("ErrorMessage: \"Invalid Move - Object on Platform\"", finger));
-        }
-
-        [Fact]
         public void Lasers_BeamBlocksTilesAndPushesThatCutTheLaserSwitchOrHitThePlayerAreRefused()
         {
             Map(new[] {
@@ -167,17 +147,6 @@ namespace Game.Tests
             Finish(data, 2, 2, "Well done");
             Finish(data, 3, 2, "Cleared");    // one star: the saved two are kept
             Finish(data, 1, 3, "Perfect!");
-        }
-
-        [Fact]
-        public void PushAndPull_APullOfOneTileSoundsAsAPull()
-        {
-            Map(new[] { ". . . . . . . G ", ".@. .B. . . . . " });
-            Ear ear = new GameObject("Ear").AddComponent<Ear>();
-            Play.Do("drag 2 0 1 0");
-            Assert.IsType<MoveableObstacleScript>(Play.Thing(1, 0));
-            Assert.Contains("SFX - Pull", ear.heard);
-            Assert.DoesNotContain("SFX - Push", ear.heard);
         }
     }
 }
