@@ -36,6 +36,13 @@ namespace Game.Tests
             foreach (string c in commands) Assert.Null(Commands.Run(c));
         }
 
+        /// <summary>Presses the named button without letting the game settle, to see what it does
+        /// on the way (a line being typed, the loading screen).</summary>
+        public static void Click(string name)
+        {
+            UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().First(b => b.name == name && b.interactable).onClick.Invoke();
+        }
+
         public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
         public static GameObject Obj(string name) { return GameObject.Find(name); }
