@@ -226,7 +226,7 @@ public class SceneLoader : MonoBehaviour {
                 m_asnycOperation.allowSceneActivation = true;
 
                 m_asnycOperation = SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
-                SceneManager.SetActiveScene(SceneManager.GetSceneAt(m_sceneToLoad));
+                SceneManager.SetActiveScene(SceneManager.GetSceneByBuildIndex(m_sceneToLoad));
             }
             yield return null;
         }

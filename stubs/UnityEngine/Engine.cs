@@ -653,6 +653,7 @@ namespace UnityEngine.SceneManagement
             return new Scene(Engine.loadedScenes[index]);
         }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.loadedScenes.FirstOrDefault(s => s.name == name)); }
+        public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Engine.loadedScenes.FirstOrDefault(s => s.buildIndex == buildIndex)); }
         /// <summary>Returns false for a scene that is not loaded.</summary>
         public static bool SetActiveScene(Scene scene)
         {

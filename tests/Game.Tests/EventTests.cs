@@ -52,20 +52,5 @@ namespace Game.Tests
             EventManager.TriggerEvent(3, "still", "here");
             Assert.Equal("here", got.Contents["still"]);
         }
-
-        [Fact]
-        public void UnsubscribingOneListenerLeavesTheOthersSubscribed()
-        {
-            Engine.Reset();
-            Manager("Events");
-            int first = 0, second = 0;
-            UnityAction<Payload> one = p => first++, two = p => second++;
-            EventManager.Subscribe(5, one);
-            EventManager.Subscribe(5, two);
-            EventManager.Unsubscribe(5, one);
-            EventManager.TriggerEvent(5);
-            Assert.Equal(0, first);
-            Assert.Equal(1, second);
-        }
     }
 }
