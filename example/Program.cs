@@ -17,6 +17,7 @@ namespace Example
                 return 2;
             }
             Commands.Start(scene);
+            Console.WriteLine(View.Legend);
             Console.WriteLine(View.Describe());
 
             string line;
