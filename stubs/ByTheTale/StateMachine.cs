@@ -27,8 +27,6 @@ namespace ByTheTale.StateMachine
         [NonSerialized] private State _initial;
         [NonSerialized] private State _current;
 
-        public State currentState { get { return _current; } }
-
         public abstract void AddStates();
 
         public void AddState<T>() where T : State, new()

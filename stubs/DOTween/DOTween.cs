@@ -19,13 +19,12 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InCirc, OutCirc, InOutCirc, OutBounce
+        Unset, InOutSine, OutCubic, InOutCirc, OutBounce
     }
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum PathType { Linear }
+    public enum PathMode { Full3D, Sidescroller2D }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween
     {
@@ -50,8 +49,6 @@ namespace DG.Tweening
             if (complete) Finish();
             else Stop();
         }
-
-        public bool IsActive() { return !killed; }
 
         /// <summary>Length of all loops; infinite for endless loops.</summary>
         internal float FullDuration { get { return loops < 0 ? float.PositiveInfinity : duration * Math.Max(loops, 1); } }
@@ -320,18 +317,9 @@ namespace DG.Tweening
             double x = t;
             switch (ease)
             {
-                case Ease.InSine: return (float)(1 - Math.Cos(x * Math.PI / 2));
-                case Ease.OutSine: return (float)Math.Sin(x * Math.PI / 2);
                 case Ease.InOutSine: return (float)(-(Math.Cos(Math.PI * x) - 1) / 2);
-                case Ease.InQuad: return (float)(x * x);
-                case Ease.Unset:
-                case Ease.OutQuad: return (float)(1 - (1 - x) * (1 - x));
-                case Ease.InOutQuad: return (float)(x < 0.5 ? 2 * x * x : 1 - 2 * (1 - x) * (1 - x));
-                case Ease.InCubic: return (float)(x * x * x);
+                case Ease.Unset: return (float)(1 - (1 - x) * (1 - x));
                 case Ease.OutCubic: return (float)(1 - Math.Pow(1 - x, 3));
-                case Ease.InOutCubic: return (float)(x < 0.5 ? 4 * x * x * x : 1 - 4 * Math.Pow(1 - x, 3));
-                case Ease.InCirc: return (float)(1 - Math.Sqrt(1 - x * x));
-                case Ease.OutCirc: return (float)Math.Sqrt(1 - (x - 1) * (x - 1));
                 case Ease.InOutCirc:
                     return (float)(x < 0.5 ? (1 - Math.Sqrt(1 - 4 * x * x)) / 2 : (Math.Sqrt(1 - Math.Pow(2 - 2 * x, 2)) + 1) / 2);
                 case Ease.OutBounce: return (float)OutBounce(x);

@@ -11,7 +11,6 @@ namespace DG.Tweening
     {
         // p is 0 at the start and 1 at the end; 1 gives the end value exactly.
         private static float L(float a, float b, float p) { return p == 1f ? b : a + (b - a) * p; }
-        private static Vector3 L(Vector3 a, Vector3 b, float p) { return p == 1f ? b : Vector3.LerpUnclamped(a, b, p); }
         private static Color L(Color a, Color b, float p) { return p == 1f ? b : Color.LerpUnclamped(a, b, p); }
         private static float Snap(float v, bool snapping) { return snapping ? (float)Math.Round(v) : v; }
 
@@ -27,17 +26,14 @@ namespace DG.Tweening
         }
 
         /// <summary>Turns the world rotation to Quaternion.Euler(endValue): the short way with Fast,
-        /// through the euler angles with FastBeyond360, or by endValue about world or local axes.</summary>
+        /// or by endValue about local axes.</summary>
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             Quaternion from = Quaternion.identity, to = Quaternion.Euler(endValue);
-            Vector3 fromEuler = Vector3.zero;
-            return new Tweener(target, duration, () => { from = target.rotation; fromEuler = target.eulerAngles; }, p =>
+            return new Tweener(target, duration, () => { from = target.rotation; }, p =>
             {
                 switch (mode)
                 {
-                    case RotateMode.FastBeyond360: target.rotation = Quaternion.Euler(L(fromEuler, endValue, p)); break;
-                    case RotateMode.WorldAxisAdd: target.rotation = Quaternion.Euler(endValue * p) * from; break;
                     case RotateMode.LocalAxisAdd: target.rotation = from * Quaternion.Euler(endValue * p); break;
                     default: target.rotation = p == 1f ? to : Quaternion.SlerpUnclamped(from, to, p); break;
                 }
@@ -59,7 +55,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Moves localPosition from where it is through the points in order, in straight
-        /// lines at an even speed along the whole length (CatmullRom is drawn straight too).</summary>
+        /// lines at an even speed along the whole length.</summary>
         public static Tweener DOLocalPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear,
             PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
         {

@@ -9,30 +9,19 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public interface IResult
-    {
-        string Error { get; }
-        bool Cancelled { get; }
-        string RawResult { get; }
-    }
+    public interface IResult { }
 
-    public interface ILoginResult : IResult
-    {
-        AccessToken AccessToken { get; }
-    }
+    public interface ILoginResult : IResult { }
 
     public class AccessToken
     {
         /// <summary>Always null: nobody is ever signed in here.</summary>
         public static AccessToken CurrentAccessToken { get { return null; } }
         public string TokenString { get; private set; }
-        public AccessToken(string tokenString) { TokenString = tokenString; }
     }
 
     public static class FB
     {
-        internal const string Unavailable = "Sign-in is not available";
-
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return false; } }
 
@@ -53,12 +42,6 @@ namespace Facebook.Unity
 
         public static void LogOut() { }
 
-        private sealed class LoginResult : ILoginResult
-        {
-            public string Error { get { return Unavailable; } }
-            public bool Cancelled { get { return false; } }
-            public string RawResult { get { return "{\"error\":\"" + Unavailable + "\"}"; } }
-            public AccessToken AccessToken { get { return null; } }
-        }
+        private sealed class LoginResult : ILoginResult { }
     }
 }

@@ -11,7 +11,6 @@ namespace TMPro
 {
     public struct TMP_WordInfo
     {
-        public int firstCharacterIndex;
         public int lastCharacterIndex;
     }
 
@@ -29,9 +28,8 @@ namespace TMPro
             for (int i = 0; i < text.Length; i++)
             {
                 if (!IsWordChar(text[i])) continue;
-                int first = i;
                 while (i + 1 < text.Length && IsWordChar(text[i + 1])) i++;
-                words.Add(new TMP_WordInfo { firstCharacterIndex = first, lastCharacterIndex = i });
+                words.Add(new TMP_WordInfo { lastCharacterIndex = i });
             }
             return new TMP_TextInfo { characterCount = text.Length, wordCount = words.Count, wordInfo = words.ToArray() };
         }

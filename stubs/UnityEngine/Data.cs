@@ -59,8 +59,8 @@ namespace UnityEngine
         }
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { CancelOnInput }
+    public enum FullScreenMovieScalingMode { AspectFill }
 
     public static class Handheld
     {
@@ -95,14 +95,8 @@ namespace UnityEngine
         internal static void Reload() { _values = null; }
 
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
-        public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         // File shape: {"int":{key:n}, "float":{key:x}, "string":{key:"s"}}.
         public static void Save()
@@ -187,13 +181,6 @@ namespace UnityEngine
             object target = New(type);
             using (JsonDocument doc = Parse(json)) ReadFields(doc.RootElement, target, 0);
             return target;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrWhiteSpace(json)) return;
-            using (JsonDocument doc = Parse(json)) ReadFields(doc.RootElement, objectToOverwrite, 0);
         }
 
         // ---- shared with PlayerPrefs ------------------------------------------------------------

@@ -471,8 +471,6 @@ namespace UnityEngine
             return sceneDefinitions.Where(d => d.Value.index == buildIndex).Select(d => d.Key).FirstOrDefault();
         }
 
-        internal static int BuildIndex(string name) { return sceneDefinitions.TryGetValue(name, out var d) ? d.index : -1; }
-
         internal static SceneLoad QueueLoad(string name, bool allowActivation)
         {
             if (name == null || !sceneDefinitions.ContainsKey(name))
@@ -514,10 +512,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -536,7 +532,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -544,16 +540,11 @@ namespace UnityEngine
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323
+        Escape = 27, Space = 32
     }
 
     /// <summary>Touches and the mouse are separate here: a touch does not also press the mouse.</summary>
@@ -571,7 +562,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && held && !wasHeld; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && !held && wasHeld; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
 
         internal static void EndFrame()
         {
@@ -591,9 +581,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.log.Add(Convert.ToString(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Log(message); }
-        public static void LogWarning(object message, Object context) { Log(message); }
         public static void LogError(object message) { Error(Convert.ToString(message)); }
         public static void LogError(object message, Object context) { Error(message + (Object.IsNull(context) ? "" : " (" + context.name + ")")); }
         public static void LogException(Exception exception) { Error(exception.ToString()); }
@@ -619,7 +607,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -629,29 +617,13 @@ namespace UnityEngine.SceneManagement
         public string name { get { return data?.name; } }
         public int buildIndex { get { return data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return data != null && data.loaded && Engine.loadedScenes.Contains(data); } }
-        public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects()
-        {
-            Engine.SceneData d = data;
-            return Engine.objects.Where(g => g.sceneData == d && (object)g.transform.parent == null).ToArray();
-        }
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-        public override bool Equals(object o) { return o is Scene s && s.data == data; }
-        public override int GetHashCode() { return data?.GetHashCode() ?? 0; }
     }
 
     /// <summary>Scenes are the ones the host registered with Engine.RegisterScene; a load happens
     /// at the end of the frame and replaces every object but those kept with DontDestroyOnLoad.</summary>
     public static class SceneManager
     {
-        public static int sceneCount { get { return Engine.loadedScenes.Count; } }
         public static Scene GetActiveScene() { return new Scene(Engine.activeScene); }
-        public static Scene GetSceneAt(int index)
-        {
-            if (index < 0 || index >= Engine.loadedScenes.Count) throw new ArgumentException("Index out of range");
-            return new Scene(Engine.loadedScenes[index]);
-        }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.loadedScenes.FirstOrDefault(s => s.name == name)); }
         public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Engine.loadedScenes.FirstOrDefault(s => s.buildIndex == buildIndex)); }
         /// <summary>Returns false for a scene that is not loaded.</summary>

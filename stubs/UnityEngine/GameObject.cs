@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -34,8 +32,6 @@ namespace UnityEngine
         /// <summary>Active itself and all its parents; a prefab that is in no scene is never active.</summary>
         public bool activeInHierarchy { get { return sceneData != null && ActiveChain; } }
         internal bool ActiveChain { get { return _activeSelf && ((object)_transform.parent == null || _transform.parent.gameObject.ActiveChain); } }
-        public Scene scene { get { return new Scene(sceneData); } }
-        public GameObject gameObject { get { return this; } }
 
         public void SetActive(bool value)
         {
@@ -116,8 +112,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         /// <summary>Calls the named method on every script of this object.</summary>
         public void SendMessage(string methodName)
         {
@@ -128,7 +122,7 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -185,7 +179,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
         private static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
         public Transform root { get { return (object)_parent == null ? this : _parent.root; } }
@@ -231,7 +224,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 d = worldPosition - position;
@@ -242,7 +234,6 @@ namespace UnityEngine
         {
             position += relativeTo == Space.Self ? rotation * translation : translation;
         }
-        public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
     }
 
     /// <summary>Anchors sit at the parent's centre, so the anchored position is the local x and y.</summary>
@@ -257,7 +248,6 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 
         internal override void CopyFrom(Transform t, bool relink = true)
         {

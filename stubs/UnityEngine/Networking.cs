@@ -24,7 +24,6 @@ namespace UnityEngine.Networking
     public abstract class DownloadHandler
     {
         private volatile byte[] _data;
-        public byte[] data { get { return _data; } }
         public string text { get { byte[] d = _data; return d == null ? null : Encoding.UTF8.GetString(d); } }
         internal void Receive(byte[] body) { _data = body; }
     }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's cameras, layers and physics queries: orthographic projection, ray casts
 // against box colliders and trigger overlaps. A plain host written for this project, not Unity's code.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,27 +21,19 @@ namespace UnityEngine
             names.Add(layerName);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
-        public static int GetMask(params string[] layerNames) { return layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l); }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     /// <summary>Every camera projects orthographically; the screen is Screen.width by Screen.height
     /// pixels with the origin at the bottom left.</summary>
     public class Camera : Behaviour
     {
-        [SerializeField] private bool m_Orthographic = true;
         [SerializeField] private float m_OrthographicSize = 5f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
-        [SerializeField] private Color m_BackgroundColor;
 
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
@@ -75,7 +66,6 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private bool m_IsTrigger;
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
         internal bool Live { get { return !destroyed && m_Enabled && gameObject.activeInHierarchy; } }
@@ -85,16 +75,14 @@ namespace UnityEngine
     /// always aligned with the world axes.</summary>
     public class BoxCollider : Collider
     {
-        [SerializeField] private Vector3 m_Center;
         [SerializeField] private Vector3 m_Size = Vector3.one;
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
         public override Bounds bounds
         {
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(m_Center), new Vector3(Mathf.Abs(m_Size.x * s.x), Mathf.Abs(m_Size.y * s.y), Mathf.Abs(m_Size.z * s.z)));
+                return new Bounds(transform.TransformPoint(Vector3.zero), new Vector3(Mathf.Abs(m_Size.x * s.x), Mathf.Abs(m_Size.y * s.y), Mathf.Abs(m_Size.z * s.z)));
             }
         }
     }
@@ -116,18 +104,13 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
-        public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
         private static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 
         /// <summary>The nearest hit among enabled, non-trigger colliders whose layer is in the mask.</summary>
@@ -143,7 +126,7 @@ namespace UnityEngine
                 {
                     best = d;
                     found = true;
-                    hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c };
+                    hitInfo = new RaycastHit { point = ray.GetPoint(d) };
                 }
             }
             return found;

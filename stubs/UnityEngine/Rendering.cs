@@ -107,7 +107,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public enum LineTextureMode { Stretch, Tile, DistributePerSegment, RepeatPerSegment }
+    public enum LineTextureMode { Stretch, Tile }
 
     public class LineRenderer : Renderer
     {
@@ -136,26 +136,18 @@ namespace UnityEngine
             if (index < 0 || index >= m_Positions.Count) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             m_Positions[index] = position;
         }
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= m_Positions.Count) { Debug.LogError("LineRenderer.GetPosition index out of bounds!"); return Vector3.zero; }
-            return m_Positions[index];
-        }
     }
 
     public class Light : Behaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private float m_Intensity = 1f;
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public float intensity { get { return m_Intensity; } set { m_Intensity = value; } }
     }
 
     public struct AnimatorStateInfo
     {
         private readonly string _name;
         internal AnimatorStateInfo(string name) { _name = name; }
-        public bool IsName(string name) { return _name != null && _name == name; }
         /// <summary>Every clip is taken to last one second.</summary>
         public float length { get { return 1f; } }
     }
@@ -191,7 +183,6 @@ namespace UnityEngine
         [SerializeField] private AudioClip m_Clip;
         [SerializeField] private bool m_Loop;
         [SerializeField] private float m_Volume = 1f;
-        [SerializeField] private bool m_Mute;
         [SerializeField] private bool m_PlayOnAwake = true;
         [NonSerialized] private bool _playing;
         [NonSerialized] private float _startedAt;
@@ -199,7 +190,6 @@ namespace UnityEngine
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         /// <summary>Starts the clip from the beginning; with no clip nothing plays.</summary>
@@ -229,34 +219,22 @@ namespace UnityEngine
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
-    /// <summary>Emits nothing: it holds its settings and whether it is playing. Like a system that
-    /// plays on awake, it is playing from the start (and so is a clone) until Stop.</summary>
+    /// <summary>Emits nothing: it holds its settings.</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] private MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
         [SerializeField] private MinMaxCurve m_StartLifetime = new MinMaxCurve(5f);
         [SerializeField] private bool m_EmissionEnabled = true;
-        [NonSerialized] private bool _stopped;
 
         /// <summary>Module structs hold the system, so setting a property on a copy changes it.</summary>
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
-        public bool isPlaying { get { return !_stopped; } }
 
-        public void Play(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) p._stopped = false; }
+        public void Play(bool withChildren = true) { }
         /// <summary>Both stop behaviours come to the same here: there are no particles to clear.</summary>
-        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
-        {
-            foreach (ParticleSystem p in Systems(withChildren)) p._stopped = true;
-        }
+        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) { }
         /// <summary>Removes live particles; there are none here, so nothing changes.</summary>
         public void Clear(bool withChildren = true) { }
-
-        /// <summary>This system and, with children, every system below it, active or not.</summary>
-        private IEnumerable<ParticleSystem> Systems(bool withChildren)
-        {
-            return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-        }
 
         public struct MainModule
         {

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>Listeners added from code only: there is no inspector, so there are no persistent ones.</summary>
     public abstract class UnityEventBase
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { _calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { _calls.Remove(call); }
-        public void RemoveAllListeners() { _calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in _calls.ToList()) c(arg0); }
     }
 }
@@ -45,7 +43,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData { public BaseEventData(EventSystem eventSystem) { } }
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
     public interface IEventSystemHandler { }
@@ -65,9 +62,7 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         [SerializeField] private float m_Alpha = 1f;
-        [SerializeField] private bool m_Interactable = true;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
     }
 
     public class Texture2D : Object
@@ -148,7 +143,7 @@ namespace UnityEngine.UI
     [Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int top;
     }
 
     public class GridLayoutGroup : Behaviour
