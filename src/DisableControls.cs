@@ -7,19 +7,11 @@ public class DisableControls : MonoBehaviour
 {
     public void DisableInput()
     {
-        NewControlsScript ncs = FindObjectOfType<NewControlsScript>();
-        if (ncs != null)
-        {
-            ncs.enabled = false;
-        }
+        FindObjectOfType<NewControlsScript>().enabled = false;
     }
 
     public void EnableInput()
     {
-        NewControlsScript ncs = FindObjectOfType<NewControlsScript>();
-        if (ncs != null)
-        {
-            ncs.enabled = true;
-        }
+        FindObjectOfType<NewControlsScript>().enabled = true;
     }
 }
