@@ -130,6 +130,7 @@ namespace Example
         {
             InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.name == name);
             if (field == null) return "no input field " + name + " on screen";
+            if (!field.interactable) return name + " is switched off";
             field.text = text;
             return null;
         }

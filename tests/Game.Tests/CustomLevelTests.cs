@@ -201,6 +201,7 @@ namespace Game.Tests
             Assert.Equal(2, levels.Length);
             Assert.True(Guid.TryParse(levels[1].levelId, out _));
             Assert.NotEqual(id, levels[1].levelId);
+            Assert.Equal("Second", levels[1].levelName);
         }
 
         [Fact]

@@ -25,12 +25,15 @@ namespace BrivaRix.UI
 
     /// <summary>
     /// When the builder already holds a configuration, its name is shown and locked so the level is
-    /// saved under the same name.
+    /// saved under the same name; otherwise the field is emptied and opened for a new name.
     /// </summary>
     public void SetupUI(){
       if ((builder != null) && (builder.LevelConfiguration != null)) {
         saveInputField.text = builder.LevelConfiguration.levelName;
         saveInputField.interactable = false;
+      } else {
+        saveInputField.text = "";
+        saveInputField.interactable = true;
       }
     }
 
