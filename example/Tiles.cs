@@ -83,10 +83,11 @@ namespace Example
         /// <summary>The number over a linked tile in the editor.</summary>
         private static void LinkLabel(GameObject root)
         {
-            GameObject label = Make.Ui("LinkUI", root.transform, typeof(Canvas));
+            GameObject canvas = Make.Ui("LinkUI", root.transform, typeof(Canvas));
+            GameObject label = Make.Ui("LinkLabel", canvas.transform);
             ObjectLinkUI link = label.AddComponent<ObjectLinkUI>();
             link.objectPosition = root;
-            link.canvas = label.GetComponent<Canvas>();
+            link.canvas = canvas.GetComponent<Canvas>();
             link.linkString = Make.Label("Link", label.transform);
         }
 

@@ -66,6 +66,8 @@ public static class Program
                 req.InputStream.CopyTo(body);
                 Reply(ctx, 200, "text/plain; charset=utf-8", Save(body.ToArray()));
             }
+            else if (req.HttpMethod == "DELETE" && req.Url.AbsolutePath.StartsWith("/api/level/"))
+                Reply(ctx, 200, "text/plain; charset=utf-8", Delete(Uri.UnescapeDataString(req.Url.AbsolutePath.Substring("/api/level/".Length))));
             else Reply(ctx, 404, "text/plain; charset=utf-8", "Not Found");
         }
         catch (Exception e)
@@ -105,6 +107,12 @@ public static class Program
             else Levels.Add(level);
         }
         return level.levelId;
+    }
+
+    // Removes the level with this id and answers its id, or "Failed" when no level has it.
+    static string Delete(string levelId)
+    {
+        lock (Gate) return Levels.RemoveAll(l => l.levelId == levelId) > 0 ? levelId : "Failed";
     }
 
     // A string field as given; missing or null becomes "", any other JSON value is kept as its JSON text.

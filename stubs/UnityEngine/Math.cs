@@ -382,5 +382,7 @@ namespace UnityEngine
         private float m_X, m_Y, m_Width, m_Height;
 
         public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
+        public float width { get { return m_Width; } }
+        public float height { get { return m_Height; } }
     }
 }

@@ -245,6 +245,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Server_ADeletedLevelIsGoneFromTheServerAndADeletionThatFailsLoadsTheListAgain()
+        {
+            using LevelServer server = new LevelServer();
+            WithServer(server.Url, () =>
+            {
+                Play.Start("CustomLevel");
+                Play.Do(Row);
+                Play.Do("press Save", "type LevelName Gone", "press ConfirmSave");
+                Play.Do(Row);
+                Play.Do("press Save", "type LevelName Kept", "press ConfirmSave", "press Delete1", "press Yes");
+                Assert.False(File.Exists(DataFile));
+                Play.Start("CustomLevel");
+                Assert.Equal("Kept", Assert.Single(Listed.levels).levelName);
+
+                server.Dispose();
+                Play.Do("press Delete1", "press Yes");
+                Assert.Contains("LoadErrorText: \"Unable to load the levels.\"", Play.Screen);
+            });
+        }
+
+        [Fact]
         public void Server_LoadingWhileItIsDownShowsTheLoadErrorPanel()
         {
             WithServer(StoppedServerUrl(), () =>

@@ -51,6 +51,11 @@ namespace Game.Tests
             // One start only: the goal that brings it is off while there is one.
             Play.Do("press GROUND");
             Assert.Contains("Ground, Goal(off)", Play.Screen);
+            // A switch takes the place of plain ground, not of the goal.
+            Play.Do("press PLATFORM", "press Platform", "grid 3 3");
+            Assert.Equal("Unable to place object here.", Say("grid 2 0"));
+            Assert.IsType<CustomLevelGoalTile>(Play.Floor(2, 0));
+            Assert.IsType<PlayerScript>(Play.Thing(0, 0));
         }
 
         [Fact]

@@ -28,9 +28,12 @@ namespace Game.Tests
             Assert.Equal(10, got.Contents["score"]);
             Assert.Equal(2, got.Contents["level"]);
 
+            int otherCalls = 0;
+            EventManager.Subscribe(7, p => otherCalls++);
             EventManager.Unsubscribe(7, listener);
             EventManager.TriggerEvent(7, "score", 11, "level", 3);
             Assert.Equal(1, calls);
+            Assert.Equal(1, otherCalls);   // the other subscriber still hears the event
         }
 
         [Fact]

@@ -318,7 +318,8 @@ public class CustomLevelManager : MonoBehaviour
 
     public void DeleteLevel (string levelId)
     {
-        // Removes the first level with this id and updates the list shown before writing.
+        // Removes the first level with this id and updates the list shown before it is deleted on
+        // the service or written.
         IEnumerable<LevelConfiguration> matches = _levelList.levels.Where (delegate (LevelConfiguration l) {
             return l.levelId == levelId;
         });
@@ -327,7 +328,15 @@ public class CustomLevelManager : MonoBehaviour
             LevelConfiguration lc = matches.First ();
             _levelList.levels.Remove (lc);
             _loader.UpdateLevelList (_levelList);
-            // Saves the shortened list to the local file.
+            // The web service keeps its own list, so the deletion goes there; after an error the
+            // list is loaded again. Otherwise the shortened list is saved to the local file.
+            if (useRESTFulService) {
+                DataManager.Instance.DeleteLevel (levelId, null, delegate (string e) {
+                    ShowCustomLevel ();
+                });
+                return;
+            }
+
             string json = JsonUtility.ToJson (_levelList);
 
             if (!File.Exists (_dataPath)) {

@@ -12,7 +12,8 @@ namespace BrivaRix.UI
 
         /// <summary>
         /// Places this element over the linked object: project its world position to screen space,
-        /// then into this rect's local space using the UI canvas camera.
+        /// then into the parent rect's local space, where the anchored position lies, using the UI
+        /// canvas camera.
         /// </summary>
         public void UpdateLinkValue(int linkId, Camera worldCamera, Camera uiCamera)
         {
@@ -22,7 +23,7 @@ namespace BrivaRix.UI
             Vector2 screenPoint = worldCamera.WorldToScreenPoint(objectPosition.transform.position);
             RectTransform mTransform = gameObject.GetComponent<RectTransform>();
 
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(mTransform, screenPoint, uiCamera, out _temp);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)mTransform.parent, screenPoint, uiCamera, out _temp);
             mTransform.anchoredPosition = new Vector3(_temp.x, _temp.y, 0f);
 
             UpdateValue(linkId);

@@ -22,8 +22,8 @@ namespace BrivaRix.UI
         public bool isCustomLevelObject;
         public AudioSource victoryAudio;
 
-        private List<Button> endGameButtonObject;
-        private List<Button> endPreviewButtonObject;
+        private List<Button> endGameButtonObject = new List<Button>();
+        private List<Button> endPreviewButtonObject = new List<Button>();
 
         public override void Initialise()
         {
@@ -37,8 +37,8 @@ namespace BrivaRix.UI
                 performanceText[j].SetActive(false);
             }
 
-            // Button lists are only collected for custom levels; ResetUI and ActivatesButtonGroup
-            // rely on them being filled here.
+            // Button lists are only filled for custom levels; ResetUI and ActivatesButtonGroup
+            // find them empty otherwise.
             if (isCustomLevelObject)
             {
                 if (endGameButtonGroup != null)

@@ -31,7 +31,7 @@ namespace BrivaRix.UI
         {
             buttonText.text = itemName;
 
-            Vector2 spriteDimension = new Vector2(icon.texture.width, icon.texture.height);
+            Vector2 spriteDimension = new Vector2(icon.rect.width, icon.rect.height);
             if (spriteDimension.x > spriteDimension.y)
             {
                 float ratio = (float)(spriteDimension.y / spriteDimension.x);

@@ -23,7 +23,7 @@ namespace BrivaRix.UI {
         public List<TabUI> tabs;
 
         List<GameObject> _buttonList = new List<GameObject>();
-        Dictionary<AssetType, Dictionary<string, int>> _notificationList;
+        Dictionary<AssetType, Dictionary<string, int>> _notificationList = new Dictionary<AssetType, Dictionary<string, int>>();
         int _lastKnownCategoryIndex;
 
         protected override void Awake()
@@ -88,7 +88,6 @@ namespace BrivaRix.UI {
         {
             if (items == null)
             {
-                // Fails if called before UpdateNotification has created the dictionary.
                 _notificationList.Clear();
 
                 foreach (TabUI tab in tabs)

@@ -22,8 +22,8 @@ namespace BrivaRix.UI
             canvasGroup.alpha = 1f;
 
             _showDuration = showDuration;
-            // Earlier coroutines are not stopped, so a second message can be hidden early by the
-            // first message's timer.
+            // The earlier message's countdown and fade are stopped, so they cannot hide this one.
+            StopAllCoroutines();
             StartCoroutine(FadeDelay(_showDuration));
         }
 

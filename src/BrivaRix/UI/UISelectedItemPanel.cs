@@ -35,12 +35,12 @@ namespace BrivaRix.UI
 
             // With a null icon the size is still reset, but the previous sprite stays.
             if (icon != null) {
-                Vector2 imageSize = new Vector2 (icon.texture.width, icon.texture.height);
+                Vector2 imageSize = new Vector2 (icon.rect.width, icon.rect.height);
 
                 // scale the image to fit the original size while keeping its aspect ratio
                 if (imageSize.x > imageSize.y) {
-                    // E.g. a 200x100 texture in an 80x80 box gives a ratio of 0.5 and a size of
-                    // 80x40. A square texture takes the else branch with a ratio of 1.
+                    // E.g. a 200x100 sprite in an 80x80 box gives a ratio of 0.5 and a size of
+                    // 80x40. A square sprite takes the else branch with a ratio of 1.
                     float ratio = imageSize.y / imageSize.x;
                     panelImage.rectTransform.sizeDelta = new Vector2 (panelImage.rectTransform.sizeDelta.x, panelImage.rectTransform.sizeDelta.y * ratio);
                 } else {

@@ -33,7 +33,7 @@ namespace BrivaRix.Utilities
 
             foreach (MeshRenderer meshRenderer in targetRenderers) {
                 Color colour = targetColour;
-                colour.a = 255;
+                colour.a = 1f;
 
                 // Reading .material gives each renderer its own material instance, so only this
                 // renderer changes.

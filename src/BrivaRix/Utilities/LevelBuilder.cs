@@ -100,9 +100,9 @@ namespace BrivaRix.Utilities
         }
 
         /// <summary>
-        /// With removeAssets, all three layers and the start/goal references are wiped. Clearing
-        /// _levelConfiguration makes a later SaveLevel create a new level instead of overwriting
-        /// the one that was loaded.
+        /// With removeAssets, all three layers, the start/goal references and the link colours in
+        /// use are wiped. Clearing _levelConfiguration makes a later SaveLevel create a new level
+        /// instead of overwriting the one that was loaded.
         /// </summary>
         public void Show(LevelConfiguration lc, bool removeAssets = true)
         {
@@ -113,6 +113,7 @@ namespace BrivaRix.Utilities
                 ClearLevel(_hazardTile);
                 _startTile = null;
                 _endGoalTile = null;
+                _usedColour = null;
 
                 _levelConfiguration = null;
             }
@@ -674,9 +675,12 @@ namespace BrivaRix.Utilities
                         else if (_groundTile[(int) virtualPosition.x + x, (int) virtualPosition.z + z] != null &&
                                  _groundTile[(int) virtualPosition.x + x, (int) virtualPosition.z + z].category ==
                                  AssetType.GROUND &&
+                                 _groundTile[(int) virtualPosition.x + x, (int) virtualPosition.z + z].subCategory ==
+                                 AssetType.GROUND &&
                                  _category == AssetType.SWITCH)
                         {
-                            // Remove the grounds as it will be swapped out with a switch.
+                            // Remove the plain ground as it will be swapped out with a switch; the
+                            // goal is not swapped.
                             ClearObjectAtPosition((int) virtualPosition.x + x, (int) virtualPosition.z + z, _groundTile);
                             return true;
                         }
@@ -725,7 +729,7 @@ namespace BrivaRix.Utilities
                         else if (_category == AssetType.BRIDGE)
                         {
                             // The ground tile must be a water tile
-                            if (_groundTile[(int) virtualPosition.x + x, (int) virtualPosition.z + z] != null &&
+                            if (_groundTile[(int) virtualPosition.x + x, (int) virtualPosition.z + z] == null ||
                                 _groundTile[(int) virtualPosition.x + x, (int) virtualPosition.z + z].subCategory !=
                                 AssetType.WATER)
                             {

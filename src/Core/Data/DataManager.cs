@@ -45,6 +45,12 @@ namespace Core.Data
             StartCoroutine(Send(RequestType.POST, requestString, data: levelData, callback: callback, onError: onError));
         }
 
+        public void DeleteLevel(string levelId, UnityAction<string> callback, UnityAction<string> onError = null)
+        {
+            string requestString = serverURL + "/api/level/" + Uri.EscapeDataString(levelId);
+            StartCoroutine(Send(RequestType.DELETE, requestString, callback: callback, onError: onError));
+        }
+
         /// <summary>
         /// Success depends on isError and on the body text. A body that is exactly "Failed" goes to
         /// onError, and any other body goes to callback.
@@ -55,7 +61,10 @@ namespace Core.Data
             switch (requestType)
             {
                 case RequestType.GET:
-                    using (UnityWebRequest req = UnityWebRequest.Get(requestString))
+                case RequestType.DELETE:
+                    // A DELETE reads its reply as a GET does.
+                    using (UnityWebRequest req = requestType == RequestType.GET ? UnityWebRequest.Get(requestString)
+                        : new UnityWebRequest(requestString, "DELETE") { downloadHandler = new DownloadHandlerBuffer() })
                     {
                         // The coroutine resumes only after the request completes or fails.
                         yield return req.Send();
@@ -106,6 +115,7 @@ namespace Core.Data
                             if (onError != null) onError("Failed");
                         }
                     }
+                    request.Dispose();
                     break;
             }
         }
@@ -122,7 +132,8 @@ namespace Core.Data
         {
             GET,
             POST,
-            UPDATE
+            UPDATE,
+            DELETE
         }
     }
 }

@@ -35,11 +35,13 @@ namespace Core.Event
             if (_instance._eventDict.TryGetValue(eventId, out outEv))
             {
                 outEv.AddListener(callback);
+                outEv.listeners.Add(callback);
             }
             else
             {
                 outEv = new BrivaRixEvent();
                 outEv.AddListener(callback);
+                outEv.listeners.Add(callback);
                 _instance._eventDict.Add(eventId, outEv);
             }
         }
@@ -50,8 +52,10 @@ namespace Core.Event
             if (_instance._eventDict.TryGetValue(eventId, out outEv))
             {
                 outEv.RemoveListener(callback);
+                outEv.listeners.RemoveAll(l => l == callback);
 
-                if (outEv.GetPersistentEventCount() == 0)
+                // The event goes once no listener is left, neither from the inspector nor from code.
+                if (outEv.GetPersistentEventCount() == 0 && outEv.listeners.Count == 0)
                 {
                     _instance._eventDict.Remove(eventId);
                 }
@@ -79,7 +83,10 @@ namespace Core.Event
 
     public class BrivaRixEvent : UnityEvent<Payload>
     {
-
+        /// <summary>
+        /// The listeners added in code, which GetPersistentEventCount does not count.
+        /// </summary>
+        public readonly List<UnityAction<Payload>> listeners = new List<UnityAction<Payload>>();
     }
 
     public class Payload
