@@ -50,7 +50,7 @@ public class CharacterUITransition : MonoBehaviour
 
     public void ResetButton()
     {
-        transform.position = originalPosLocal;
+        transform.localPosition = originalPosLocal;
         transform.GetComponent<Button>().interactable = true;
         // Full white restores the alpha that FadeButton took to 0 on this image only.
         GetComponent<Image>().color = Color.white;

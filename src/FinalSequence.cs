@@ -54,13 +54,12 @@ public class FinalSequence : MonoBehaviour
         // The objects must be active before their tweens start.
         background.SetActive(true);
         text.SetActive(true);
-        // The text fade-out is joined to the wait interval, so with the defaults the background
-        // and text fade in from 0 to 2. The text then fades out from 2 to 4 while the wait runs,
-        // and credits start at 5.
+        // With the defaults the background and text fade in from 0 to 2, the text is held until
+        // 5, fades out from 5 to 7, and credits start at 7.
         seq.Append(background.GetComponent<UnityEngine.UI.Image>().DOFade(1f, durationIn))
             .Join(text.GetComponent<TextMeshProUGUI>().DOColor(Color.white, durationIn))
             .AppendInterval(durationWait)
-            .Join(text.GetComponent<TextMeshProUGUI>().DOColor(Color.clear, durationIn))
+            .Append(text.GetComponent<TextMeshProUGUI>().DOColor(Color.clear, durationOut))
             .AppendCallback(() =>
             {
                 creditsScript.BeginCredits();

@@ -128,21 +128,22 @@ public class GameplayTutorialScript : MonoBehaviour {
             if (go != null)
             {
                 layerList.Add(go.layer);
-                go.layer = LayerMask.NameToLayer("Tutorial");
-                Transform[] ts = go.GetComponentsInChildren<Transform>();
+                Transform[] ts = go.GetComponentsInChildren<Transform>(true);
                 for (int i = 0; i < ts.Length; i++)
                 {
                     layerList.Add(ts[i].gameObject.layer);
                     ts[i].gameObject.layer = LayerMask.NameToLayer("Tutorial");
                 }
+                go.layer = LayerMask.NameToLayer("Tutorial");
             }
 
         }
     }
 
     /// <summary>
-    /// Must run before part is advanced and replays the same traversal as HighlightGameObject, so
-    /// the hierarchy must not change in between or layers get restored to the wrong objects.
+    /// Must run before part is advanced and replays the same traversal as HighlightGameObject,
+    /// inactive children included, so children must not be added or removed in between or layers
+    /// get restored to the wrong objects.
     /// </summary>
     private void UnhighlightGameObject()
     {
@@ -152,7 +153,7 @@ public class GameplayTutorialScript : MonoBehaviour {
             if (go != null)
             {
                 go.layer = layerList[index++];
-                Transform[] ts = go.GetComponentsInChildren<Transform>();
+                Transform[] ts = go.GetComponentsInChildren<Transform>(true);
                 for (int i = 0; i < ts.Length; i++)
                 {
                     ts[i].gameObject.layer = layerList[index++];
@@ -165,6 +166,7 @@ public class GameplayTutorialScript : MonoBehaviour {
 
     private void EndTutorial()
     {
+        UnhighlightGameObject();
         if (originalGlobalLight != null)
             originalGlobalLight.color = originalGlobalLightColor;
         if (tutorialLight != null)

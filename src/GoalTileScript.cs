@@ -85,6 +85,9 @@ public class GoalTileScript : BlockScript
         Vector3 characterRotation = new Vector3(0, currentCharacterYRotation, 0);
         characterAnimator.transform.parent.DOBlendableRotateBy(cameraRotation - characterRotation, rotateDuration, RotateMode.LocalAxisAdd);
         //play teleport anim
+        // Play takes effect at the animator's next update; updating it now makes the victory
+        // state the current one.
+        characterAnimator.Update(0);
         float animLength = characterAnimator.GetCurrentAnimatorStateInfo(0).length;
         // Teleport starts after the current victory clip length, then the popup follows 2 seconds
         // later; each wait adds 0.2 seconds.

@@ -507,7 +507,7 @@ public class GreaterBlockScript : MonoBehaviour
 
         Vector3 lastKnownPosition = Vector3.zero;
         bool isMovingAwayFromPlayer = false;
-        float lastKnownDistance = 0.0f;
+        float lastKnownDistance = Vector3.Distance(playerPosition, transform.position);
 
         bool moveAtLeastOnce = false;
         int originalXPosition = xPositionInGrid;
@@ -707,8 +707,8 @@ public class GreaterBlockScript : MonoBehaviour
                 lastKnownPosition = currentPosition;
                 //Check if moving away or towards player      
                 float currentDistance = Vector3.Distance(playerPosition, lastKnownPosition);
-                // lastKnownDistance starts at 0, so after one step any positive distance counts as
-                // moving away; later steps compare with the previous step.
+                // lastKnownDistance starts at the block's distance before the move; each step compares
+                // with the step before.
                 isMovingAwayFromPlayer = (lastKnownDistance < currentDistance) ? true : false;
                 lastKnownDistance = currentDistance;
                 moveAtLeastOnce = true;

@@ -54,9 +54,11 @@ public class LaserPlatformScript : BlockScript
         {
             lastPlayedAC = MundoSound.Play(stepOffSwitch);
             // Lowering waits 0.2 seconds so the release sound leads the motion; the lambda
-            // captures a copy of localPos with y set to 0.
+            // captures a copy of localPos with y set to 0. A platform raised again in the meantime
+            // stays up.
             Delay(0.2f, () => 
             {
+                if (canStandOn) return;
                 localPos.y = 0.0f;
                 transform.localPosition = localPos;
             });

@@ -58,9 +58,9 @@ public class LaserSwitchScript : BlockScript
             tilemap.GetFloorGrid()[xPositionInGrid, zPositionInGrid].lasers.Count > 0)
         {
             // Skip Animation...
-            TriggerPlatform(true);
             if (syncedPlatform != null)
             {
+                TriggerPlatform(true);
                 syncedPlatform.MovePlatform();
             }
         }

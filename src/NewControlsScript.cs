@@ -154,9 +154,8 @@ public class NewControlsScript : MonoBehaviour
     public BlockScript IdentifyBlockScriptThatWasClickedOn(string layerName)
     {
         Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
-        // NameToLayer returns a layer index, not a bitmask, but Raycast takes this value as a
-        // mask, so it only matches the layers whose bits are set in that index.
-        if (Physics.Raycast(ray, out RaycastHit hit, 100, LayerMask.NameToLayer(layerName)))
+        // NameToLayer returns a layer index; Raycast takes a mask, so the index is shifted into its bit.
+        if (Physics.Raycast(ray, out RaycastHit hit, 100, 1 << LayerMask.NameToLayer(layerName)))
         {
             CalculateWhichSquareIsHit(hit, out xClickedOn, out zClickedOn);
 
@@ -374,8 +373,12 @@ public class NewControlsScript : MonoBehaviour
                 break;
             case State.MoveableObjectDetectedOnUpdate:
 
-                // This reads touch 0 without checking touchCount, so it relies on a finger still
-                // being on the screen while in this state.
+                // With no finger left on the screen (a cancelled touch, or one lifted while input
+                // was ignored) the drag ends as a lift would end it.
+                if (Input.touchCount == 0)
+                {
+                    goto case State.MoveableObjectDetectedOnExit;
+                }
                 Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
                 if (Physics.Raycast(ray, out RaycastHit hit, 100))
                 {       
@@ -478,7 +481,7 @@ public class NewControlsScript : MonoBehaviour
 
                 //Set player's last direction that they faced.
                 blockscriptToMove = blockscriptToMove.greaterBlockScript.BlockScriptOnSameAxis(playerScript.xPositionInGrid, playerScript.zPositionInGrid);
-                if (blockscriptToMove.greaterBlockScript.CheckIfMovable())
+                if (blockscriptToMove != null && blockscriptToMove.greaterBlockScript.CheckIfMovable())
                 {
                     playerScript.PushPullBlocks(blockscriptToMove, xClickedOn, zClickedOn);
                 }

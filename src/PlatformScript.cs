@@ -55,9 +55,10 @@ public class PlatformScript : BlockScript
         else
         {
             // The lambda captures v3, so the callback sets y to 0 even though the position was
-            // already written in the line below.
+            // already written in the line below. A platform raised again in the meantime stays up.
             Delay(0.2f, () =>
             {
+                if (canStandOn) return;
                 v3.y = 0;
                 transform.localPosition = v3;
             });

@@ -94,16 +94,16 @@ public class SwitchScript : BlockScript
 
         base.Start();
 
-        // base.Start() runs first so the grid position is set before this check. If the cell is
-        // already occupied at load, the switch starts pressed.
-        if(tilemap.GetPlayGrid()[xPositionInGrid, zPositionInGrid] != null)
-        {
-            TriggerPlatform(true);
-        }
-
         foreach(ParticleSystem x in highlights)
         {
             x.Stop();
+        }
+
+        // base.Start() runs first so the grid position is set before this check. If the cell is
+        // already occupied at load, the switch starts pressed, with its highlights on.
+        if(tilemap.GetPlayGrid()[xPositionInGrid, zPositionInGrid] != null)
+        {
+            TriggerPlatform(true);
         }
     }
     /// <summary>

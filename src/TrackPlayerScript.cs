@@ -75,6 +75,6 @@ public class TrackPlayerScript : MonoBehaviour
         // Screen Space Overlay canvases need a null camera for this conversion; the other render
         // modes need the canvas camera.
         RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, screenPosition, canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : camera, out movePos);
-        return canvas.transform.TransformPoint(movePos);
+        return movePos;
     }
 }

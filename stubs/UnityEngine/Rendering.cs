@@ -166,6 +166,8 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName); }
         public void SetTrigger(string name) { Enter(name); }
+        /// <summary>Play and SetTrigger take effect at once here, so there is nothing left to update.</summary>
+        public void Update(float deltaTime) { }
         /// <summary>There is one layer, so every layer reports the current state.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(_current); }
 

@@ -62,6 +62,8 @@ namespace Game.Tests
             Play.Do("press Next");
             Assert.Contains("FinalText: \"The islands are safe again.\"", Play.Screen);
             Assert.Contains("shown: final sequence, credits", Play.Screen);
+            Play.Do("wait 2");   // the thank-you text is held for the wait before it fades out
+            Assert.Contains("FinalText: \"The islands are safe again.\"", Play.Screen);
             Play.Do("wait 8");
             Assert.Contains("ThankYou: \"Thank you for playing!\"", Play.Screen);
             Assert.DoesNotContain("CreditsText", Play.Screen);

@@ -98,12 +98,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnUnknownGenderIsStoredAsMaleAndNoSavedGenderPlaysTheMaleModel()
+        public void AnUnknownGenderIsStoredAsMaleResetPutsTheButtonBackAndNoSavedGenderPlaysTheMaleModel()
         {
             Play.Start("LevelSelect");
             PlayerPrefs.SetInt("CharacterGender", 1);
-            Play.Find<CharacterUITransition>().SelectGender(7);
+            CharacterUITransition button = Play.Find<CharacterUITransition>();
+            button.SelectGender(7);
             Assert.Equal(0, PlayerPrefs.GetInt("CharacterGender", -1));
+            Vector3 start = button.transform.localPosition;
+            button.transform.localPosition = Vector3.zero;
+            button.ResetButton();
+            Assert.Equal(start, button.transform.localPosition);
 
             Play.Start("Stage");
             Assert.False(PlayerPrefs.HasKey("CharacterGender"));

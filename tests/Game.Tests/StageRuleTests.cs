@@ -74,6 +74,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Platforms_RaisedAgainWithinTheLoweringDelayStayUp()
+        {
+            Map(new[] {
+                ". . . . . . . G ",
+                ". p . . . . l . ",
+                ". s . . . . .S. ",
+                ". .@. . . . .^. " });
+            Play.Do("tap 1 1");
+            PlatformScript platform = (PlatformScript)Play.Floor(1, 2);
+            LaserPlatformScript laserPlatform = (LaserPlatformScript)Play.Floor(6, 2);
+            Assert.True(platform.canStandOn && laserPlatform.canStandOn);
+            platform.linkedSwitch.TriggerPlatform(false);
+            platform.linkedSwitch.TriggerPlatform(true);
+            laserPlatform.linkedSwitch.TriggerPlatform(false);
+            laserPlatform.MovePlatform();
+            laserPlatform.linkedSwitch.TriggerPlatform(true);
+            laserPlatform.MovePlatform();
+            Play.Do("wait 1");
+            Assert.True(platform.canStandOn && laserPlatform.canStandOn);
+            Assert.Equal(0.85f, platform.transform.localPosition.y, 3);
+            Assert.Equal(0.85f, laserPlatform.transform.localPosition.y, 3);
+        }
+
+        [Fact]
+        public void PushPull_AFingerLostDuringADragEndsItAsALiftWould()
+        {
+            Map(new[] {
+                ". . . . . . . G ",
+                ". .B. . . . . . ",
+                ". . . . . . . . ",
+                ". .@. . . . . . " });
+            Touch(Cell(1, 2), TouchPhase.Began);
+            Touch(Cell(1, 2) + new Vector2(3, 3), TouchPhase.Moved, new Vector2(3, 3));
+            Touch(Cell(1, 1), TouchPhase.Moved, Cell(1, 1) - Cell(1, 2));
+            Engine.Step(3);   // no finger, and no lift seen
+            Commands.Settle();
+            Assert.Empty(Engine.errors);
+            Assert.IsType<MoveableObstacleScript>(Play.Thing(1, 1));
+            Assert.Equal(1, Moves);
+            Assert.False(Play.Player.beamParticleSystem[0].emission.enabled);
+        }
+
+        [Fact]
         public void Lasers_BeamBlocksTilesAndPushesThatCutTheLaserSwitchOrHitThePlayerAreRefused()
         {
             Map(new[] {

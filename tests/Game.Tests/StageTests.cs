@@ -18,7 +18,7 @@ namespace Game.Tests
         internal static void Says(string message) { Assert.Contains("ErrorMessage: \"" + message + "\"", Play.Screen); }
         internal static int Moves { get { return Play.Find<ScoreScript>().movesTaken; } }
         internal static Vector2 Cell(int x, int z) { return Commands.Cell(x.ToString(), z.ToString()); }
-        static void Touch(Vector2 at, TouchPhase phase, Vector2 delta = default(Vector2))
+        internal static void Touch(Vector2 at, TouchPhase phase, Vector2 delta = default(Vector2))
         {
             Engine.SetTouches(new UnityEngine.Touch { position = at, deltaPosition = delta, phase = phase });
             Engine.Step();
@@ -188,6 +188,10 @@ namespace Game.Tests
             Vector2 before = follow.anchoredPosition;
             Play.Do("press Skip", "drag 2 5 2 3", "tap 4 4", "drag 4 3 4 1");
             Assert.True(follow.anchoredPosition.x > before.x && follow.anchoredPosition.y > before.y);
+            // Anchored on the canvas centre, over the player's point on the screen.
+            Vector2 player = Camera.main.WorldToScreenPoint(Play.Player.transform.position);
+            Assert.Equal(player.x - Screen.width / 2f, follow.anchoredPosition.x, 1);
+            Assert.Equal(player.y - Screen.height / 2f, follow.anchoredPosition.y, 1);
             Assert.Contains("Moves: \"2\"; ThreeStarMoves: \"2\"; TwoStarMoves: \"4\"", Play.Screen);
             Image three = Play.Obj("ThreeStarIcon").GetComponent<Image>();
             Assert.Equal(1f, three.color.a);
@@ -240,6 +244,7 @@ namespace Game.Tests
             Play.Start("Stage");
             Play.Do("press Skip");
             GameObject block = Play.Thing(2, 5).gameObject;
+            int blockLayer = LayerMask.NameToLayer("MoveableObjects");
             Light light = Play.Obj("Directional Light").GetComponent<Light>();
             Assert.Contains("TutorialLine: \"Drag the glowing block towards you to pull it onto the switch.\"", Play.Screen);
             Assert.Equal(new Color(0.3f, 0.3f, 0.4f), light.color);
@@ -254,6 +259,8 @@ namespace Game.Tests
             Assert.DoesNotContain("tutorial text", Play.Screen);
             Assert.Equal(Color.white, light.color);
             Assert.Null(Play.Obj("TutorialLight"));
+            Assert.All(block.GetComponentsInChildren<Transform>(true), t => Assert.NotEqual(LayerMask.NameToLayer("Tutorial"), t.gameObject.layer));
+            Assert.Equal(blockLayer, block.layer);
             Play.Do("tap 4 1");
             Assert.Equal((4, 1), At(Play.Player));
         }
