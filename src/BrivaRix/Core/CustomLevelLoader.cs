@@ -41,7 +41,7 @@ public class CustomLevelLoader : MonoBehaviour
     private Dictionary<string, GameObject> _prefabPool = new Dictionary<string, GameObject> ();
     private List<GameObject> _loadedLevelObjects = new List<GameObject> ();
 
-    private LevelConfiguration _tempLevel;
+    private LevelConfiguration _lastStartedLevel;
     private LevelList _levelList;
     private List<SwitchScript> switchScripts = new List<SwitchScript> ();
     private List<LaserSwitchScript> laserSwitchScripts = new List<LaserSwitchScript> ();
@@ -99,8 +99,8 @@ public class CustomLevelLoader : MonoBehaviour
     public void ReplayLevel ()
     {
         // Replays the level last chosen through StartLevel. PreviewLevel never sets it.
-        if (_tempLevel != null) {
-            LoadLevelAssets (_tempLevel);
+        if (_lastStartedLevel != null) {
+            LoadLevelAssets (_lastStartedLevel);
         }
     }
 
@@ -119,7 +119,7 @@ public class CustomLevelLoader : MonoBehaviour
         // When several levels share the id, the first one is used. With no match nothing loads.
         if (matches.Count () > 0) {
             lc = matches.First ();
-            _tempLevel = lc;
+            _lastStartedLevel = lc;
             LoadLevelAssets (lc);
         }
     }
@@ -155,8 +155,8 @@ public class CustomLevelLoader : MonoBehaviour
 
         curtain.SetActive (false);
 
-        foreach (GameObject g in _loadedLevelObjects) {
-            Destroy (g);
+        foreach (GameObject levelObject in _loadedLevelObjects) {
+            Destroy (levelObject);
         }
 
         _loadedLevelObjects.Clear ();
@@ -183,32 +183,32 @@ public class CustomLevelLoader : MonoBehaviour
         if (lc != null) {
             // Ground tiles are built before moveable tiles. A null configuration only resets the
             // level.
-            TileList x = JsonUtility.FromJson<TileList> (lc.groundConfigs);
+            TileList groundTiles = JsonUtility.FromJson<TileList> (lc.groundConfigs);
 
-            foreach (TileConfig t in x.tiles) {
-                CreateLevelTile (t);
+            foreach (TileConfig tileConfig in groundTiles.tiles) {
+                CreateLevelTile (tileConfig);
             }
 
-            TileList y = JsonUtility.FromJson<TileList> (lc.moveableConfigs);
+            TileList moveableTiles = JsonUtility.FromJson<TileList> (lc.moveableConfigs);
 
-            foreach (TileConfig t in y.tiles) {
-                CreateLevelTile (t);
+            foreach (TileConfig tileConfig in moveableTiles.tiles) {
+                CreateLevelTile (tileConfig);
             }
 
             //Start the connections (i.e. switch to platform, activator to fabricator)--------------
 
-            foreach (SwitchScript s in switchScripts) {
+            foreach (SwitchScript switchScript in switchScripts) {
                 // Relinking waits until both tile lists are built, so every linked object exists
                 // before any link is made.
-                s.RelinkSwitch ();
+                switchScript.RelinkSwitch ();
             }
 
-            foreach (LaserSwitchScript s in laserSwitchScripts) {
-                s.RelinkSwitch ();
+            foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts) {
+                laserSwitchScript.RelinkSwitch ();
             }
 
-            foreach (ActivatorScript a in activatorScripts) {
-                a.RelinkSwitch ();
+            foreach (ActivatorScript activatorScript in activatorScripts) {
+                activatorScript.RelinkSwitch ();
             }
 
             curtain.SetActive (true);
@@ -235,47 +235,47 @@ public class CustomLevelLoader : MonoBehaviour
         }
 
         if (!tileConfig.isChild) {
-            GameObject obj = GameObject.Instantiate (_prefabPool[tileConfig.assetName], Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate (_prefabPool[tileConfig.assetName], Vector3.zero, Quaternion.identity);
             _loadedLevelObjects.Add (obj);
             obj.transform.SetParent (levelAssetParent);
             obj.transform.localPosition = tileConfig.actualPosition;
-            GreaterBlockScript g = obj.GetComponent<GreaterBlockScript> ();
+            GreaterBlockScript greaterBlock = obj.GetComponent<GreaterBlockScript> ();
 
-            // Grid data, colour and link numbers are applied only to tiles that have a
-            // GreaterBlockScript with a block list.
-            if (g != null) {
-                g.xLength = (int) tileConfig.dimension.x;
-                g.zLength = (int) tileConfig.dimension.z;
-                g.xPositionInGrid = (int) tileConfig.virtualPosition.x;
-                g.yPositionInGrid = (int) tileConfig.virtualPosition.y;
-                g.zPositionInGrid = (int) tileConfig.virtualPosition.z;
+            // Grid data is applied to tiles that have a GreaterBlockScript; block positions, colour
+            // and link numbers also need its block list.
+            if (greaterBlock != null) {
+                greaterBlock.xLength = (int) tileConfig.dimension.x;
+                greaterBlock.zLength = (int) tileConfig.dimension.z;
+                greaterBlock.xPositionInGrid = (int) tileConfig.virtualPosition.x;
+                greaterBlock.yPositionInGrid = (int) tileConfig.virtualPosition.y;
+                greaterBlock.zPositionInGrid = (int) tileConfig.virtualPosition.z;
 
-                if (g.blockScriptList != null) {
-                    for (int i = 0; i < g.blockScriptList.Count; i++) {
+                if (greaterBlock.blockScriptList != null) {
+                    for (int i = 0; i < greaterBlock.blockScriptList.Count; i++) {
                         // The first block sits at the tile's grid origin, and every later block at
                         // the far corner. E.g. origin (2,0,3) with dimension 3x2 puts the others
                         // at x 4, z 4.
                         if (i > 0) {
-                            g.blockScriptList[i].xPositionInGrid = g.xPositionInGrid + (g.xLength - 1);
-                            g.blockScriptList[i].yPositionInGrid = g.yPositionInGrid;
-                            g.blockScriptList[i].zPositionInGrid = g.zPositionInGrid + (g.zLength - 1);
+                            greaterBlock.blockScriptList[i].xPositionInGrid = greaterBlock.xPositionInGrid + (greaterBlock.xLength - 1);
+                            greaterBlock.blockScriptList[i].yPositionInGrid = greaterBlock.yPositionInGrid;
+                            greaterBlock.blockScriptList[i].zPositionInGrid = greaterBlock.zPositionInGrid + (greaterBlock.zLength - 1);
                         } else {
-                            g.blockScriptList[i].xPositionInGrid = g.xPositionInGrid;
-                            g.blockScriptList[i].yPositionInGrid = g.yPositionInGrid;
-                            g.blockScriptList[i].zPositionInGrid = g.zPositionInGrid;
+                            greaterBlock.blockScriptList[i].xPositionInGrid = greaterBlock.xPositionInGrid;
+                            greaterBlock.blockScriptList[i].yPositionInGrid = greaterBlock.yPositionInGrid;
+                            greaterBlock.blockScriptList[i].zPositionInGrid = greaterBlock.zPositionInGrid;
                         }
 
-                        if (g.blockScriptList[i].colourApplicator != null) {
-                            Color c = new Color ();
-                            c.r = tileConfig.colorR;
-                            c.g = tileConfig.colorG;
-                            c.b = tileConfig.colorB;
-                            c.a = tileConfig.colorA;
+                        if (greaterBlock.blockScriptList[i].colourApplicator != null) {
+                            Color colour = new Color ();
+                            colour.r = tileConfig.colorR;
+                            colour.g = tileConfig.colorG;
+                            colour.b = tileConfig.colorB;
+                            colour.a = tileConfig.colorA;
 
-                            g.blockScriptList[i].colourApplicator.ApplyColour (c);
+                            greaterBlock.blockScriptList[i].colourApplicator.ApplyColour (colour);
                         }
 
-                        g.blockScriptList[i].greaterBlockScript = g;
+                        greaterBlock.blockScriptList[i].greaterBlockScript = greaterBlock;
 
                         SwitchScript switchScript = obj.GetComponentInChildren<SwitchScript> ();
 

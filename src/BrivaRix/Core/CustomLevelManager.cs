@@ -251,18 +251,18 @@ public class CustomLevelManager : MonoBehaviour
             string json = JsonUtility.ToJson (levelList);
 
             if (!File.Exists (_dataPath)) {
-                StreamWriter s = File.CreateText (_dataPath);
+                StreamWriter writer = File.CreateText (_dataPath);
 
-                s.WriteLine (json);
+                writer.WriteLine (json);
 
-                s.Close ();
+                writer.Close ();
             } else {
                 File.Delete (_dataPath);
-                StreamWriter s = File.CreateText (_dataPath);
+                StreamWriter writer = File.CreateText (_dataPath);
 
-                s.WriteLine (json);
+                writer.WriteLine (json);
 
-                s.Close ();
+                writer.Close ();
             }
 
             _currentLevelPreview = null;
@@ -299,14 +299,14 @@ public class CustomLevelManager : MonoBehaviour
             }, onError);
         } else {
             if (File.Exists (_dataPath)) {
-                StreamReader s = File.OpenText (_dataPath);
-                string checkerObject = string.Empty;
-                while (!s.EndOfStream) {
-                    checkerObject = s.ReadToEnd ();
+                StreamReader reader = File.OpenText (_dataPath);
+                string fileContents = string.Empty;
+                while (!reader.EndOfStream) {
+                    fileContents = reader.ReadToEnd ();
                 }
-                s.Close ();
+                reader.Close ();
 
-                _levelList = JsonUtility.FromJson<LevelList> (checkerObject);
+                _levelList = JsonUtility.FromJson<LevelList> (fileContents);
             }
 
             // Locally, onComplete runs even when no file exists.
@@ -340,18 +340,18 @@ public class CustomLevelManager : MonoBehaviour
             string json = JsonUtility.ToJson (_levelList);
 
             if (!File.Exists (_dataPath)) {
-                StreamWriter s = File.CreateText (_dataPath);
+                StreamWriter writer = File.CreateText (_dataPath);
 
-                s.WriteLine (json);
+                writer.WriteLine (json);
 
-                s.Close ();
+                writer.Close ();
             } else {
                 File.Delete (_dataPath);
-                StreamWriter s = File.CreateText (_dataPath);
+                StreamWriter writer = File.CreateText (_dataPath);
 
-                s.WriteLine (json);
+                writer.WriteLine (json);
 
-                s.Close ();
+                writer.Close ();
             }
         }
     }

@@ -25,11 +25,11 @@ namespace BrivaRix.Effects
             ncs = FindObjectOfType<NewControlsScript>();
         }
 
-        public void ObjectToggle(int isActive)
+        public void ObjectToggle(int mode)
         {
             // 0 hides the object and disables controls; 1 shows it and leaves controls alone; 2
             // shows it and re-enables controls. Other values do nothing.
-            switch (isActive)
+            switch (mode)
             {
                 case 0:
                     ObjectToControl.SetActive(false);

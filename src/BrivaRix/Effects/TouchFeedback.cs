@@ -56,20 +56,20 @@ namespace BrivaRix.Effects
         /// <param name="touchPosition">Position to spawn effect at</param>
         private void CreateTouchFeedback(Vector2 touchPosition)
         {
-            GameObject x = Instantiate(particlePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject feedbackObject = Instantiate(particlePrefab, Vector3.zero, Quaternion.identity);
             // SetParent keeps world values by default, so scale, rotation and position are reset
             // afterwards.
-            x.transform.SetParent(particleParent);
-            x.transform.localScale = new Vector3(1, 1, 1);
-            x.transform.localEulerAngles = Vector3.zero;
-            x.transform.localPosition = Vector3.zero;
+            feedbackObject.transform.SetParent(particleParent);
+            feedbackObject.transform.localScale = new Vector3(1, 1, 1);
+            feedbackObject.transform.localEulerAngles = Vector3.zero;
+            feedbackObject.transform.localPosition = Vector3.zero;
             // The point is local to canvasRect but is applied in particleParent's space, so the
             // two must share one frame.
-            x.transform.localPosition = touchPosition;
-            x.SetActive(true);
+            feedbackObject.transform.localPosition = touchPosition;
+            feedbackObject.SetActive(true);
 
             // The prefab must carry a FeedbackEffect, otherwise this throws.
-            x.GetComponent<FeedbackEffect>().Initialise(durationToDestroy);
+            feedbackObject.GetComponent<FeedbackEffect>().Initialise(durationToDestroy);
         }
     }
 }

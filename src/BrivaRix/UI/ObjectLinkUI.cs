@@ -8,7 +8,7 @@ namespace BrivaRix.UI
         public GameObject objectPosition;
         public Canvas canvas;
         public Text linkString;
-        private Vector2 _temp;
+        private Vector2 _localPoint;
 
         /// <summary>
         /// Places this element over the linked object: project its world position to screen space,
@@ -23,8 +23,8 @@ namespace BrivaRix.UI
             Vector2 screenPoint = worldCamera.WorldToScreenPoint(objectPosition.transform.position);
             RectTransform mTransform = gameObject.GetComponent<RectTransform>();
 
-            RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)mTransform.parent, screenPoint, uiCamera, out _temp);
-            mTransform.anchoredPosition = new Vector3(_temp.x, _temp.y, 0f);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)mTransform.parent, screenPoint, uiCamera, out _localPoint);
+            mTransform.anchoredPosition = new Vector3(_localPoint.x, _localPoint.y, 0f);
 
             UpdateValue(linkId);
         }

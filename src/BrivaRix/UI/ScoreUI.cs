@@ -145,9 +145,9 @@ namespace BrivaRix.UI
 
         void ActivatesButtonGroup(GameObject targetGroup, List<Button> targetList)
         {
-            foreach (Button butt in targetList)
+            foreach (Button button in targetList)
             {
-                butt.interactable = true;
+                button.interactable = true;
             }
         }
 
@@ -155,17 +155,17 @@ namespace BrivaRix.UI
         {
             if (endGameButtonGroup != null)
             {
-                foreach (Button butt in endGameButtonObject)
+                foreach (Button button in endGameButtonObject)
                 {
-                    butt.interactable = false;
+                    button.interactable = false;
                 }
                 endGameButtonGroup.SetActive(false);
             }
             if (endPreviewButtonGroup != null)
             {
-                foreach (Button butt in endPreviewButtonObject)
+                foreach (Button button in endPreviewButtonObject)
                 {
-                    butt.interactable = false;
+                    button.interactable = false;
                 }
                 endPreviewButtonGroup.SetActive(false);
             }

@@ -34,12 +34,12 @@ namespace BrivaRix.UI
             Vector2 spriteDimension = new Vector2(icon.rect.width, icon.rect.height);
             if (spriteDimension.x > spriteDimension.y)
             {
-                float ratio = (float)(spriteDimension.y / spriteDimension.x);
+                float ratio = spriteDimension.y / spriteDimension.x;
                 buttonImage.rectTransform.sizeDelta = new Vector2(buttonImage.rectTransform.sizeDelta.x, buttonImage.rectTransform.sizeDelta.y * ratio);
             }
             else
             {
-                float ratio = (float)(spriteDimension.x / spriteDimension.y);
+                float ratio = spriteDimension.x / spriteDimension.y;
                 buttonImage.rectTransform.sizeDelta = new Vector2(buttonImage.rectTransform.sizeDelta.x * ratio, buttonImage.rectTransform.sizeDelta.y);
             }
             buttonImage.sprite = icon;
@@ -51,9 +51,9 @@ namespace BrivaRix.UI
             _childPrefab = childPrefab;
             _childCategory = childCategory;
             
-            // Category 0 with subcategory 9 gets special handling: it is disabled once the builder
+            // The ground end goal (the train) gets special handling: it is disabled once the builder
             // reports a goal, and ignored on click while no ground is available.
-            if (_categoryIndex == 0 && _subCategoryIndex == 9)
+            if (_categoryIndex == (int)AssetType.GROUND && _subCategoryIndex == (int)AssetType.ENDGOAL)
             {
                 if (_builder.IsGoalFound())
                 {
@@ -72,7 +72,7 @@ namespace BrivaRix.UI
 
         void OnButtonClicked()
         {
-            if (_categoryIndex == 0 && _subCategoryIndex == 9 && !_builder.IsGroundAvailable())
+            if (_categoryIndex == (int)AssetType.GROUND && _subCategoryIndex == (int)AssetType.ENDGOAL && !_builder.IsGroundAvailable())
             {
                 //train may not be present since we don't have ground piece laid yet
                 return;

@@ -48,7 +48,7 @@ namespace BrivaRix.UI
                     // createdTimestamp is taken as seconds since the Unix epoch in UTC and shown
                     // as a local short date.
                     System.DateTime dtDateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
-                    dtDateTime = dtDateTime.AddSeconds((double)item.createdTimestamp).ToLocalTime();
+                    dtDateTime = dtDateTime.AddSeconds(item.createdTimestamp).ToLocalTime();
                     LevelItem levelItemScript = itemObject.GetComponent<LevelItem>();
                     levelItemScript.PopulateData(
                         item.levelId,

@@ -13,7 +13,6 @@ namespace BrivaRix.UI
         public Text textObject;
         public float showDuration, fadeSpeed;
         public CanvasGroup canvasGroup;
-        float _showDuration;
 
         public void DisplayMessage(string message)
         {
@@ -21,10 +20,9 @@ namespace BrivaRix.UI
             textObject.text = message;
             canvasGroup.alpha = 1f;
 
-            _showDuration = showDuration;
             // The earlier message's countdown and fade are stopped, so they cannot hide this one.
             StopAllCoroutines();
-            StartCoroutine(FadeDelay(_showDuration));
+            StartCoroutine(FadeDelay(showDuration));
         }
 
         IEnumerator FadeDelay(float showDelayDuration)

@@ -48,15 +48,11 @@ namespace BrivaRix.Utilities
             }
 
             foreach (Image image in targetImages) {
-                Color colour = image.color;
-                colour = targetColour;
-                image.color = colour;
+                image.color = targetColour;
             }
 
             foreach (Text text in targetText) {
-                Color colour = text.color;
-                colour = targetColour;
-                text.color = colour;
+                text.color = targetColour;
             }
         }
     }

@@ -16,8 +16,7 @@ namespace BrivaRix.Utilities
 			get {
 				// Grid coordinates are ints, so the returned vector always holds whole numbers,
 				// unlike the tile's world position.
-				Vector3 position = new Vector3(this.xPosition, this.yPosition, this.zPosition);
-				return position;
+				return new Vector3(this.xPosition, this.yPosition, this.zPosition);
 			}
 		}
 

@@ -290,7 +290,7 @@ namespace BrivaRix.Utilities
             // If selected tile is available on the desired position.
             if (!IsBlockAvailable(virtualPosition, _currentAssetDimension) || _selectedTileObject == null) return;
 
-            GameObject tempTile = Instantiate(_selectedTileObject, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject tempTile = Instantiate(_selectedTileObject, Vector3.zero, Quaternion.identity);
             tempTile.name = _selectedTileObject.name;
             tempTile.transform.SetParent(tileGroup);
             // This one prefab name is always placed at height 0, whatever the current layer height
