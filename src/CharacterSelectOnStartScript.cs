@@ -9,9 +9,9 @@ public class CharacterSelectOnStartScript : MonoBehaviour
     {
         // The -1 default marks that no character has been saved yet; the popup stays up until one
         // is.
-        int testNumber = PlayerPrefs.GetInt("CharacterGender", -1);
+        int savedGender = PlayerPrefs.GetInt("CharacterGender", -1);
 
-        if(testNumber >= 0 )
+        if(savedGender >= 0 )
         {
             characterPopup.SetActive(false);
         }

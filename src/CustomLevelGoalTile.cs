@@ -21,16 +21,13 @@ public class CustomLevelGoalTile : BlockScript
     public void PlayerOnGoalTile(Animator characterAnimator = null, Animator teleportAnimator = null)
     {
         int stars = GameObject.Find("LevelMusicAndScore").GetComponent<ScoreScript>().StarsObtained();
-        // The stored level is overwritten at once; the scene's build index is what gets used as
-        // the level number.
-        int currentLevel = PlayerPrefs.GetInt("CurrentLevel");
-        currentLevel = SceneManager.GetActiveScene().buildIndex;
+        // The scene's build index is used as the level number.
+        int currentLevel = SceneManager.GetActiveScene().buildIndex;
 
         // Error bubbles and input are shut off first so nothing can interrupt the victory
         // sequence.
         FindObjectOfType<ErrorMessageScript>().doNotShowErrorMessage = true;
-        NewControlsScript ncs = FindObjectOfType<NewControlsScript>();
-        ncs.enabled = false;
+        FindObjectOfType<NewControlsScript>().enabled = false;
         // Unlocking is skipped in the custom level scene and never lowers a higher unlock already
         // saved.
         if (!SceneManager.GetActiveScene().name.Equals("CustomLevel") && PlayerPrefs.GetInt("MaxUnlockedLevel") < currentLevel + 1)
@@ -56,11 +53,11 @@ public class CustomLevelGoalTile : BlockScript
         var rotateTo = new Vector3(0, newYAngle, 0);
 
         float currentYAngle = characterAnimator.transform.rotation.eulerAngles.y;
-        var currentToLoad = new Vector3(0, currentYAngle, 0);
+        var currentRotation = new Vector3(0, currentYAngle, 0);
 
         // Rotates by the difference of yaw angles, turning the character to face the camera, i.e.
         // camera yaw plus 180.
-        characterAnimator.transform.parent.DOBlendableRotateBy(rotateTo - currentToLoad, rotateDuration, RotateMode.LocalAxisAdd);
+        characterAnimator.transform.parent.DOBlendableRotateBy(rotateTo - currentRotation, rotateDuration, RotateMode.LocalAxisAdd);
 
         // Wait for animation to complete
         float timeNeeded = characterAnimator.GetCurrentAnimatorStateInfo(0).length;

@@ -68,7 +68,7 @@ public class DialogLoader : MonoBehaviour
 
         // If the level has no dialogue file, the popup closes, input returns and the sequencer
         // task is marked done, so the level continues without dialogue.
-        if ((Resources.Load("Dialogue/Level_" + stageNumber + "") as TextAsset) == null)
+        if ((Resources.Load("Dialogue/Level_" + stageNumber) as TextAsset) == null)
         {
             popup.SetActive(false);
             inputDisable.EnableInput();
@@ -76,7 +76,7 @@ public class DialogLoader : MonoBehaviour
         }
         else
         {
-            levelDialog = JsonHelper.FromJson<LevelDialogData>((Resources.Load("Dialogue/Level_" + stageNumber + "") as TextAsset).ToString());
+            levelDialog = JsonHelper.FromJson<LevelDialogData>((Resources.Load("Dialogue/Level_" + stageNumber) as TextAsset).ToString());
             NextDialogueSequence();
         }
     }

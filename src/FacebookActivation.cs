@@ -11,8 +11,7 @@ public class FacebookActivation : MonoBehaviour
         {
             Destroy(gameObject);
         }
-        GameObject go1 = GameObject.Find("Facebook Manager");
-        if (go1 == null)
+        if (GameObject.Find("Facebook Manager") == null)
         {
             SocialManager.SelectSocialPlatform(Channel.FACEBOOK);
         }

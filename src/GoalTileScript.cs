@@ -32,10 +32,8 @@ public class GoalTileScript : BlockScript
         // Stars are read before controls are disabled, so the count matches the finished run.
         int starsObtained = GameObject.Find("LevelMusicAndScore").GetComponent<ScoreScript>().StarsObtained();
 
-        int index = PlayerPrefs.GetInt("CurrentLevel");
-        // The build index replaces the stored CurrentLevel value and keys both the unlock and the
-        // per-stage score.
-        index = SceneManager.GetActiveScene().buildIndex;
+        // The build index keys both the unlock and the per-stage score.
+        int index = SceneManager.GetActiveScene().buildIndex;
 
         FindObjectOfType<ErrorMessageScript>().doNotShowErrorMessage = true;
 

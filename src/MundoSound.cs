@@ -24,11 +24,11 @@ public static class MundoSound
         }
 
         AudioSource source = null;
-        foreach (AudioSource s in pool.GetComponentsInChildren<AudioSource>())
+        foreach (AudioSource pooledSource in pool.GetComponentsInChildren<AudioSource>())
         {
-            if (!s.isPlaying && s != backgroundMusic)
+            if (!pooledSource.isPlaying && pooledSource != backgroundMusic)
             {
-                source = s;
+                source = pooledSource;
                 break;
             }
         }

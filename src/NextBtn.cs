@@ -7,8 +7,8 @@ public class NextBtn : MonoBehaviour
     {
         Lbl = base.transform.Find("Label").GetComponent<UILabel>();
     }
-	public void setText(string s){
-		Lbl.text = s;
+	public void setText(string text){
+		Lbl.text = text;
 	}
 
     void OnClick()

@@ -10,16 +10,16 @@ public class RippleTimer : MonoBehaviour {
 	public List<Color> Colors = new List<Color>();
 	public Vector2 Offset;
 	public float Rate;
-	private float T;
+	private float lastRippleTime;
 	private int ColorIndex;
 
 	// Update is called once per frame
 	void Update () 
 	{
-		if(Time.time - T >= Rate)
+		if(Time.time - lastRippleTime >= Rate)
 		{
 			GetComponent<UIRipple>().CreateRipple(Offset);
-			T = Time.time;
+			lastRippleTime = Time.time;
 			// The colour set here applies to the next ripple, not the one just created; the modulo
 			// wraps the index back to zero.
 			if(Colors.Count > 0)

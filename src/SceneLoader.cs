@@ -21,7 +21,7 @@ public class LoadingText
 /// activate.
 /// </summary>
 public class SceneLoader : MonoBehaviour {
-    private AsyncOperation m_asnycOperation;
+    private AsyncOperation m_asyncOperation;
 
     [SerializeField]
     private Image background;
@@ -53,42 +53,42 @@ public class SceneLoader : MonoBehaviour {
     /// <summary>
     /// Latest loading-text pulse tween, kept so it can be killed before the final fade-out.
     /// </summary>
-    private Tweener t;
+    private Tweener loadingTextTween;
     private List<string> possibleTips = new List<string>();
 
 
     public TextAsset quoteSource;
 
-    LoadingText _lt;
+    LoadingText _tipsData;
 
     private void Start()
     {
-        // Without a quote source _lt stays null and the fixed tip is shown instead.
+        // Without a quote source _tipsData stays null and the fixed tip is shown instead.
         if (quoteSource != null)
         {
-            _lt = JsonUtility.FromJson<LoadingText>(quoteSource.text);
+            _tipsData = JsonUtility.FromJson<LoadingText>(quoteSource.text);
         }
     }
 
-    public void LoadLevelByInt(int i)
+    public void LoadLevelByInt(int buildIndex)
     {
         if (!isLoading)
         {
             background.gameObject.SetActive(true);
-            StartCoroutine(LoadLevel(i));
+            StartCoroutine(LoadLevel(buildIndex));
         }
     }
 
-    public void LoadLevelByName(string s)
+    public void LoadLevelByName(string sceneName)
     {
         if (!isLoading)
         {
             background.gameObject.SetActive(true);
-            StartCoroutine(LoadLevel(s));
+            StartCoroutine(LoadLevel(sceneName));
         }
     }
 
-    IEnumerator LoadLevel(string m_sceneToLoad)
+    IEnumerator LoadLevel(string sceneToLoad)
     {
         isLoading = true;
 
@@ -109,7 +109,7 @@ public class SceneLoader : MonoBehaviour {
         loadingText.DOColor(Color.white, timeToFadeInAndOut);
         tips.DOColor(Color.white, timeToFadeInAndOut);
 
-        if(_lt == null)
+        if(_tipsData == null)
         {
             tips.text = "The GALRATRA campus is designed with wind channels in mind to promote good air circulation.";
         }
@@ -117,7 +117,7 @@ public class SceneLoader : MonoBehaviour {
         {
             // The int overload of Random.Range excludes its maximum, so the index runs from 0 to
             // Count-1. The list needs at least one entry.
-            tips.text = _lt.tipsAndHints[Random.Range(0, _lt.tipsAndHints.Count)];
+            tips.text = _tipsData.tipsAndHints[Random.Range(0, _tipsData.tipsAndHints.Count)];
         }
 
         // The overlay must be fully faded in before the load starts, so the old scene is covered.
@@ -125,31 +125,31 @@ public class SceneLoader : MonoBehaviour {
 
         LoadingTextToClear();
 
-        m_asnycOperation = SceneManager.LoadSceneAsync(m_sceneToLoad, LoadSceneMode.Single);
+        m_asyncOperation = SceneManager.LoadSceneAsync(sceneToLoad, LoadSceneMode.Single);
 
         // With activation held back, progress stops at 0.9 and isDone stays false until this is
         // set to true, so the loop below keeps running.
-        m_asnycOperation.allowSceneActivation = false;
+        m_asyncOperation.allowSceneActivation = false;
         // The slider's starting x is the full offset. Progress 0 leaves it there, 0.45 moves it
         // halfway to 0, and 0.9 brings it to 0.
         float currentSliderx = slider.rectTransform.localPosition.x;
 
-        while (!m_asnycOperation.isDone)
+        while (!m_asyncOperation.isDone)
         {
-            float currentX = (0.9f - m_asnycOperation.progress) / 0.9f * currentSliderx;
+            float currentX = (0.9f - m_asyncOperation.progress) / 0.9f * currentSliderx;
             Vector3 v3 = slider.rectTransform.localPosition;
             v3.x = currentX;
             slider.rectTransform.localPosition = v3;
 
             // 0.9 is where the async load stops while activation is not allowed.
-            if (m_asnycOperation.progress >= 0.9f)
+            if (m_asyncOperation.progress >= 0.9f)
             {
                 // Keeps the full bar on screen for fixedLoadingLag seconds.
                 yield return new WaitForSeconds(fixedLoadingLag);
 
                 // Killing the pulse stops its OnComplete from starting another tween that would
                 // fight the fade-out below.
-                if(t!=null) t.Kill();
+                if(loadingTextTween!=null) loadingTextTween.Kill();
                 
                 sliderBoarder.DOColor(Color.clear, timeToFadeInAndOut);
                 slider.DOColor(Color.clear, timeToFadeInAndOut);
@@ -160,10 +160,10 @@ public class SceneLoader : MonoBehaviour {
 
                 // Activation waits until the fade-out has finished.
                 yield return new WaitForSeconds(timeToFadeInAndOut);
-                m_asnycOperation.allowSceneActivation = true;
+                m_asyncOperation.allowSceneActivation = true;
 
-                m_asnycOperation = SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
-                SceneManager.SetActiveScene(SceneManager.GetSceneByName(m_sceneToLoad));
+                m_asyncOperation = SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
+                SceneManager.SetActiveScene(SceneManager.GetSceneByName(sceneToLoad));
             }
             yield return null;
         }
@@ -172,7 +172,7 @@ public class SceneLoader : MonoBehaviour {
     /// <summary>
     /// Same sequence by build index. Unlike the name overload, this one stops no particles.
     /// </summary>
-    IEnumerator LoadLevel(int m_sceneToLoad)
+    IEnumerator LoadLevel(int sceneToLoad)
     {
         isLoading = true;
 
@@ -184,36 +184,36 @@ public class SceneLoader : MonoBehaviour {
         loadingText.DOColor(Color.white, timeToFadeInAndOut);
         tips.DOColor(Color.white, timeToFadeInAndOut);
 
-        if (_lt == null)
+        if (_tipsData == null)
         {
             tips.text = "The GALRATRA campus is designed with wind channels in mind to promote good air circulation.";
         }
         else
         {
-            tips.text = _lt.tipsAndHints[Random.Range(0, _lt.tipsAndHints.Count)];
+            tips.text = _tipsData.tipsAndHints[Random.Range(0, _tipsData.tipsAndHints.Count)];
         }
 
         yield return new WaitForSeconds(timeToFadeInAndOut);
         
-        m_asnycOperation = SceneManager.LoadSceneAsync(m_sceneToLoad, LoadSceneMode.Single);
+        m_asyncOperation = SceneManager.LoadSceneAsync(sceneToLoad, LoadSceneMode.Single);
 
-        m_asnycOperation.allowSceneActivation = false;
+        m_asyncOperation.allowSceneActivation = false;
         float currentSliderx = slider.rectTransform.localPosition.x;
 
         LoadingTextToClear();
 
-        while (!m_asnycOperation.isDone)
+        while (!m_asyncOperation.isDone)
         {
-            float currentX = (0.9f - m_asnycOperation.progress) / 0.9f * currentSliderx;
+            float currentX = (0.9f - m_asyncOperation.progress) / 0.9f * currentSliderx;
             Vector3 v3 = slider.rectTransform.localPosition;
             v3.x = currentX;
             slider.rectTransform.localPosition = v3;
 
-            if (m_asnycOperation.progress >= 0.9f)
+            if (m_asyncOperation.progress >= 0.9f)
             {
                 yield return new WaitForSeconds(fixedLoadingLag);
 
-                if(t!=null)t.Kill();
+                if(loadingTextTween!=null)loadingTextTween.Kill();
 
                 sliderBoarder.DOColor(Color.clear, timeToFadeInAndOut);
                 slider.DOColor(Color.clear, timeToFadeInAndOut);
@@ -223,10 +223,10 @@ public class SceneLoader : MonoBehaviour {
                 tips.DOColor(Color.clear, timeToFadeInAndOut);
 
                 yield return new WaitForSeconds(timeToFadeInAndOut);
-                m_asnycOperation.allowSceneActivation = true;
+                m_asyncOperation.allowSceneActivation = true;
 
-                m_asnycOperation = SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
-                SceneManager.SetActiveScene(SceneManager.GetSceneByBuildIndex(m_sceneToLoad));
+                m_asyncOperation = SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
+                SceneManager.SetActiveScene(SceneManager.GetSceneByBuildIndex(sceneToLoad));
             }
             yield return null;
         }
@@ -234,12 +234,12 @@ public class SceneLoader : MonoBehaviour {
 
     /// <summary>
     /// Together with LoadingTextToClear this makes an endless pulse. Each one starts the other on
-    /// completion, so a full cycle takes two times timeToFadeInAndOut. t always holds the newest
-    /// tween.
+    /// completion, so a full cycle takes two times timeToFadeInAndOut. loadingTextTween always
+    /// holds the newest tween.
     /// </summary>
     private void LoadingTextToWhite()
     {
-        t = loadingText.DOColor(Color.white, timeToFadeInAndOut).OnComplete(()=> 
+        loadingTextTween = loadingText.DOColor(Color.white, timeToFadeInAndOut).OnComplete(()=> 
         {
             LoadingTextToClear();
         });
@@ -247,7 +247,7 @@ public class SceneLoader : MonoBehaviour {
 
     private void LoadingTextToClear()
     {
-        t = loadingText.DOColor(Color.clear, timeToFadeInAndOut).OnComplete(()=> 
+        loadingTextTween = loadingText.DOColor(Color.clear, timeToFadeInAndOut).OnComplete(()=> 
         {
             LoadingTextToWhite();
         });

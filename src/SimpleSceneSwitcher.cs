@@ -20,8 +20,7 @@ public class SimpleSceneSwitcher: MonoBehaviour {
 
     public void SwitchNextScene()
     {
-       int levelNumber = PlayerPrefs.GetInt("CurrentLevel");
-        levelNumber = SceneManager.GetActiveScene().buildIndex;
+        int levelNumber = SceneManager.GetActiveScene().buildIndex;
         // The next level is the active scene's build index plus one. For example, build index 3
         // loads 4.
         levelNumber++;

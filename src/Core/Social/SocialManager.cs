@@ -79,8 +79,7 @@ namespace Core.Social
                 // leaves the previous Token value in place.
                 if (FB.IsLoggedIn)
                 {
-                    var aToken = AccessToken.CurrentAccessToken;
-                    _token = aToken.TokenString;
+                    _token = AccessToken.CurrentAccessToken.TokenString;
                 }
             });
         }
