@@ -51,14 +51,13 @@ public class ActivatorScript : BlockScript
 
     public void RelinkSwitch()
     {
-        FabricatorScript[] array = UnityEngine.Object.FindObjectsOfType<FabricatorScript>();
-        foreach (FabricatorScript FS in array)
+        foreach (FabricatorScript fabricator in UnityEngine.Object.FindObjectsOfType<FabricatorScript>())
         {
             // If several fabricators share the number, each gets this as linkedActivator, but only
             // the last one found stays synced.
-            if(FS.GetActivatorNumber() == this.activatorNumber)
+            if(fabricator.GetActivatorNumber() == this.activatorNumber)
             {
-                syncedFabricator = FS;
+                syncedFabricator = fabricator;
                 syncedFabricator.linkedActivator = this;
             }
         }

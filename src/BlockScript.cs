@@ -53,9 +53,9 @@ public class BlockScript : MonoBehaviour
         List<Transform> allPs = transform.FindChildrenByRecursive("Halo");
         if (allPs.Count > 0)
         {
-            foreach (var x in allPs)
+            foreach (var halo in allPs)
             {
-                psList.Add(x.GetComponent<ParticleSystem>());
+                psList.Add(halo.GetComponent<ParticleSystem>());
             }
         }
         // Movable halos become magenta at alpha 0.07. Restoring uses the first halo's start color
@@ -162,8 +162,7 @@ public class BlockScript : MonoBehaviour
 
         if (b is ActivatorScript)
         {
-            ActivatorScript s = (ActivatorScript)b;
-            return s;
+            return (ActivatorScript)b;
         }
 
         return null;
@@ -179,8 +178,7 @@ public class BlockScript : MonoBehaviour
 
         if (b is SwitchScript)
         {
-            SwitchScript s = (SwitchScript)b;
-            return s;
+            return (SwitchScript)b;
         }
 
         return null;
@@ -358,16 +356,16 @@ public class BlockScript : MonoBehaviour
     /// <summary>
     /// startColor affects only newly emitted particles, so the halo changes color gradually.
     /// </summary>
-    public void IdentifyAsMoveable(bool b)
+    public void IdentifyAsMoveable(bool isMoveable)
     {
-        if (b)
+        if (isMoveable)
         {
             if (psList.Count > 0)
             {
                 foreach (var ps in psList)
                 {
-                    var x = ps.main;
-                    x.startColor = new ParticleSystem.MinMaxGradient(moveableColor);
+                    var main = ps.main;
+                    main.startColor = new ParticleSystem.MinMaxGradient(moveableColor);
 
                     if (sparks != null)
                         sparks.gameObject.SetActive(true);
@@ -380,8 +378,8 @@ public class BlockScript : MonoBehaviour
             {
                 foreach (var ps in psList)
                 {
-                    var x = ps.main;
-                    x.startColor = new ParticleSystem.MinMaxGradient(originalColor);
+                    var main = ps.main;
+                    main.startColor = new ParticleSystem.MinMaxGradient(originalColor);
 
                     if (sparks != null)
                         sparks.gameObject.SetActive(false);

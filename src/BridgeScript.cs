@@ -56,7 +56,7 @@ public class BridgeScript : BlockScript
         BlockScript floorBlock = tilemap.GetFloorGrid()[this.xPositionInGrid + xDifference, this.zPositionInGrid + zDifference];
         if (floorBlock != null)
         {
-            #region PlayBlockScript
+            #region FloorBlockScript
             //if floorBlock is not of the same object, you can't walk
             if (floorBlock.greaterBlockScript != this.greaterBlockScript)
             {
@@ -80,7 +80,7 @@ public class BridgeScript : BlockScript
         BlockScript floorBlock = tilemap.GetFloorGrid()[this.xPositionInGrid + xDifference, this.zPositionInGrid + zDifference];
         if (floorBlock != null)
         {
-            #region PlayBlockScript
+            #region FloorBlockScript
             //if floorBlock is not of the same object, you can't walk
             if (floorBlock.greaterBlockScript != this.greaterBlockScript)
             {

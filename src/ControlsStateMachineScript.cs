@@ -63,7 +63,6 @@ public class ControlsStateMachineScript : MachineBehaviour {
 	/// <summary>
 	/// Calculates which square was hit based on collider and supplied out parameters for the co-ordinate position in the custom tilemap.
 	/// </summary>
-	/// <returns>The which square is hit.</returns>
 	/// <param name="hit">Hit.</param>
 	/// <param name="xPositionInGrid">X position in grid.</param>
 	/// <param name="zPositionInGrid">Z position in grid.</param>
@@ -78,9 +77,9 @@ public class ControlsStateMachineScript : MachineBehaviour {
 
 		// Screen y is flipped against the camera's pixel height before conversion. The point is
 		// then taken on the near clip plane, not where a ray meets the board.
-		Vector3 _gizmosPoint = new Vector3(pointInScreen.x, Camera.main.pixelHeight - pointInScreen.y, Camera.main.nearClipPlane);
-		xPositionInGrid = (Mathf.FloorToInt(Camera.main.ScreenToWorldPoint(_gizmosPoint).x) + 4);
-		zPositionInGrid = (Mathf.FloorToInt(Camera.main.ScreenToWorldPoint(_gizmosPoint).z) + 4);
+		Vector3 flippedScreenPoint = new Vector3(pointInScreen.x, Camera.main.pixelHeight - pointInScreen.y, Camera.main.nearClipPlane);
+		xPositionInGrid = (Mathf.FloorToInt(Camera.main.ScreenToWorldPoint(flippedScreenPoint).x) + 4);
+		zPositionInGrid = (Mathf.FloorToInt(Camera.main.ScreenToWorldPoint(flippedScreenPoint).z) + 4);
 	}
 
 	public BlockScript IdentifyBlockScriptThatWasClickedOn(Vector3 pointInScreen){
@@ -128,13 +127,13 @@ public class ControlsStateMachineScript : MachineBehaviour {
 	/// <summary>
 	/// The int is used directly as a layer mask, not a layer index; pass 1 &lt;&lt; index.
 	/// </summary>
-	public BlockScript IdentifyBlockScriptThatWasClickedOn(int layer){
+	public BlockScript IdentifyBlockScriptThatWasClickedOn(int layerMask){
 
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
 		RaycastHit hit;
 
-		if(Physics.Raycast(ray, out hit, 100F, layer)){
+		if(Physics.Raycast(ray, out hit, 100F, layerMask)){
 
 			CalculateWhichSquareIsHit (hit, out xClickedOn, out zClickedOn);
 

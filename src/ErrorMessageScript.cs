@@ -10,7 +10,7 @@ public class ErrorMessageScript : MonoBehaviour
     private NewControlsScript ncs;
     [HideInInspector]
     public bool doNotShowErrorMessage;
-    private Sequence s;
+    private Sequence bubbleSequence;
     private RectTransform errorMessageBox;
 
     [SerializeField]
@@ -38,20 +38,20 @@ public class ErrorMessageScript : MonoBehaviour
         {
             // A running bubble is killed so a new message restarts the animation instead of
             // overlapping.
-            if(s != null)
+            if(bubbleSequence != null)
             {
-                s.Kill();
+                bubbleSequence.Kill();
             }
             text.text = error;
-            s = DOTween.Sequence();
-            s.Insert(0, errorMessageBox.DOAnchorPosY(-100, timeToAppear));
-            s.Insert(0, bubble.DOColor(Color.white, timeToAppear));
-            // The interval sets the sequence length; the hide tweens are inserted at the same time
-            // so the end callback runs after they finish.
-            s.AppendInterval(timeBeforeDisappear);
-            s.Insert(timeToAppear + timeBeforeDisappear, errorMessageBox.DOAnchorPosY(100, timeToAppear));
-            s.Insert(timeToAppear + timeBeforeDisappear, bubble.DOColor(Color.clear, timeToDisappear));
-            s.AppendCallback(() => EnableControlsStateMachineScript());
+            bubbleSequence = DOTween.Sequence();
+            bubbleSequence.Insert(0, errorMessageBox.DOAnchorPosY(-100, timeToAppear));
+            bubbleSequence.Insert(0, bubble.DOColor(Color.white, timeToAppear));
+            // The interval holds the bubble; the hide tweens are inserted at its end, so the
+            // appended callback runs after they finish.
+            bubbleSequence.AppendInterval(timeBeforeDisappear);
+            bubbleSequence.Insert(timeToAppear + timeBeforeDisappear, errorMessageBox.DOAnchorPosY(100, timeToAppear));
+            bubbleSequence.Insert(timeToAppear + timeBeforeDisappear, bubble.DOColor(Color.clear, timeToDisappear));
+            bubbleSequence.AppendCallback(() => EnableControlsStateMachineScript());
         }
     }
 
@@ -59,9 +59,9 @@ public class ErrorMessageScript : MonoBehaviour
     {
         if(!doNotShowErrorMessage)
         {
-            if(s != null)
+            if(bubbleSequence != null)
             {
-                s.Kill();
+                bubbleSequence.Kill();
             }
             // The bridge message is appended once and then cleared when the bubble ends.
             if(bridgeErrorMessage != string.Empty)
@@ -74,13 +74,13 @@ public class ErrorMessageScript : MonoBehaviour
             }
             // Controls stay off until the sequence's end callback turns them back on.
             ncs.enabled = false;
-            s = DOTween.Sequence();
-            s.Insert(0, errorMessageBox.DOAnchorPosY(-100, timeToAppear));
-            s.Insert(0, bubble.DOColor(Color.white, timeToAppear));
-            s.AppendInterval(timeBeforeDisappear);
-            s.Insert(timeToAppear + timeBeforeDisappear, errorMessageBox.DOAnchorPosY(100, timeToAppear));
-            s.Insert(timeToAppear + timeBeforeDisappear, bubble.DOColor(Color.clear, timeToDisappear));
-            s.AppendCallback(() => EnableControlsStateMachineScript());
+            bubbleSequence = DOTween.Sequence();
+            bubbleSequence.Insert(0, errorMessageBox.DOAnchorPosY(-100, timeToAppear));
+            bubbleSequence.Insert(0, bubble.DOColor(Color.white, timeToAppear));
+            bubbleSequence.AppendInterval(timeBeforeDisappear);
+            bubbleSequence.Insert(timeToAppear + timeBeforeDisappear, errorMessageBox.DOAnchorPosY(100, timeToAppear));
+            bubbleSequence.Insert(timeToAppear + timeBeforeDisappear, bubble.DOColor(Color.clear, timeToDisappear));
+            bubbleSequence.AppendCallback(() => EnableControlsStateMachineScript());
         }
     }
 
@@ -89,9 +89,9 @@ public class ErrorMessageScript : MonoBehaviour
     /// </summary>
     public void EnableControlsStateMachineScript()
     {
-        if(s != null)
+        if(bubbleSequence != null)
         {
-            s.Kill();
+            bubbleSequence.Kill();
         }
         Vector2 pos = errorMessageBox.anchoredPosition;
         pos.y = 650;
@@ -103,7 +103,7 @@ public class ErrorMessageScript : MonoBehaviour
             ncs.enabled = true;
         }
         bridgeErrorMessage = string.Empty;
-        s = null;
+        bubbleSequence = null;
 
     }
 

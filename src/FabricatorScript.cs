@@ -90,15 +90,15 @@ public class FabricatorScript : BlockScript
         LaserScript[] allLasers = FindObjectsOfType<LaserScript>();
         LaserSwitchScript[] allLaserSwitches = FindObjectsOfType<LaserSwitchScript>();
 
-        foreach (LaserScript s in allLasers)
+        foreach (LaserScript laser in allLasers)
         {
-            s.SpreadLaser(s.xPositionInGrid, s.zPositionInGrid, s.GetRotation(), false);
-            s.TurnLineRendererInvisible();
+            laser.SpreadLaser(laser.xPositionInGrid, laser.zPositionInGrid, laser.GetRotation(), false);
+            laser.TurnLineRendererInvisible();
         }
 
-        foreach (LaserSwitchScript s in allLaserSwitches)
+        foreach (LaserSwitchScript laserSwitch in allLaserSwitches)
         {
-            s.TriggerPlatform(tilemap.GetFloorGrid()[s.xPositionInGrid, s.zPositionInGrid].lasers.Count > 0);
+            laserSwitch.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitch.xPositionInGrid, laserSwitch.zPositionInGrid].lasers.Count > 0);
         }
 
         // Takes every part of the block off the play grid and releases any switch it was pressing
@@ -132,15 +132,15 @@ public class FabricatorScript : BlockScript
             bs.ActivateSwitchIfOnSwitch();
         }
 
-        foreach (LaserScript s in allLasers)
+        foreach (LaserScript laser in allLasers)
         {
-            s.SpreadLaser(s.xPositionInGrid, s.zPositionInGrid, s.GetRotation(), true);
-            s.TurnLineRendererVisible();
+            laser.SpreadLaser(laser.xPositionInGrid, laser.zPositionInGrid, laser.GetRotation(), true);
+            laser.TurnLineRendererVisible();
         }
 
-        foreach (LaserSwitchScript s in allLaserSwitches)
+        foreach (LaserSwitchScript laserSwitch in allLaserSwitches)
         {
-            s.TriggerPlatform(tilemap.GetFloorGrid()[s.xPositionInGrid, s.zPositionInGrid].lasers.Count > 0);
+            laserSwitch.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitch.xPositionInGrid, laserSwitch.zPositionInGrid].lasers.Count > 0);
         }
 
         if (fabricatorHead != null)

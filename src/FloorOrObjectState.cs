@@ -48,20 +48,20 @@ public class FloorOrObjectState : ControlsStateMachineState
             List<BlockScript> nearestBridges = controlsStateMachineScript.playerScript.GetBridges(i);
             if (theNearestBlockScript)
             {
-                foreach( BlockScript go in theNearestBlockScript.greaterBlockScript.blockScriptList)
+                foreach( BlockScript blockScript in theNearestBlockScript.greaterBlockScript.blockScriptList)
                 {
-                    moveableBlocks.Add(go);
+                    moveableBlocks.Add(blockScript);
                 }
 
-                foreach(BlockScript go in nearestBridges)
+                foreach(BlockScript bridge in nearestBridges)
                 {
                     // Squared grid distances are compared, which keeps the order without a square
                     // root. Block 3 cells away gives 9, bridge 2 away gives 4, so the bridge is
                     // added. At equal distance the bridge is left out.
                     float blockScriptdistFromPlayer = ((Mathf.Pow(theNearestBlockScript.xPositionInGrid - controlsStateMachineScript.playerScript.xPositionInGrid,2.0f) + Mathf.Pow(theNearestBlockScript.zPositionInGrid - controlsStateMachineScript.playerScript.zPositionInGrid,2.0f)));
-                    float bridgeScriptdistFromPlayer = (Mathf.Pow(go.xPositionInGrid - controlsStateMachineScript.playerScript.xPositionInGrid,2.0f) + Mathf.Pow(go.zPositionInGrid - controlsStateMachineScript.playerScript.zPositionInGrid,2.0f));
+                    float bridgeScriptdistFromPlayer = (Mathf.Pow(bridge.xPositionInGrid - controlsStateMachineScript.playerScript.xPositionInGrid,2.0f) + Mathf.Pow(bridge.zPositionInGrid - controlsStateMachineScript.playerScript.zPositionInGrid,2.0f));
                     if((blockScriptdistFromPlayer > bridgeScriptdistFromPlayer)){
-                        foreach( BlockScript bridgeBlockScript in go.greaterBlockScript.blockScriptList)
+                        foreach( BlockScript bridgeBlockScript in bridge.greaterBlockScript.blockScriptList)
                         {
                             if(!moveableBlocks.Contains(bridgeBlockScript)){
                                 moveableBlocks.Add(bridgeBlockScript);
@@ -71,9 +71,9 @@ public class FloorOrObjectState : ControlsStateMachineState
                 }
 
             }else{
-                foreach (BlockScript go in nearestBridges)
+                foreach (BlockScript bridge in nearestBridges)
                 {
-                    foreach(BlockScript theBlockScript in go.greaterBlockScript.blockScriptList)
+                    foreach(BlockScript theBlockScript in bridge.greaterBlockScript.blockScriptList)
                     {
                         if(!moveableBlocks.Contains(theBlockScript)){
                             moveableBlocks.Add(theBlockScript);
@@ -85,10 +85,10 @@ public class FloorOrObjectState : ControlsStateMachineState
         }
 
         int moveableObjectLayerNumber = LayerMask.NameToLayer("MoveableObjects");
-        int cubeLayerMask = LayerMask.NameToLayer("Cube");
+        int cubeLayerNumber = LayerMask.NameToLayer("Cube");
 
         // One bit per layer, so the raycast hits both. Layers 8 and 9 would give 256 | 512 = 768.
-        int bitMask = (1 << moveableObjectLayerNumber)|(1 << cubeLayerMask);
+        int bitMask = (1 << moveableObjectLayerNumber)|(1 << cubeLayerNumber);
 
         controlsStateMachineScript.theBlockScript = controlsStateMachineScript.IdentifyBlockScriptThatWasClickedOn(bitMask);
 
@@ -110,16 +110,16 @@ public class FloorOrObjectState : ControlsStateMachineState
             // Reaches 1 once the hold time has passed. With a 0.5 s hold, 0.25 s gives 0.5.
             circularImage.fillAmount = Mathf.Clamp(timeInState/ controlsStateMachineScript.GetTimeToTouchHoldDefaultValue(),0.0f,1.0f);
 
-            Vector2 screenPoint = Vector2.zero;
+            Vector2 localPoint = Vector2.zero;
 
             // Converts the touch into canvas units so the timer follows the finger, then sits 100
             // units above it so the finger does not hide it.
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(circularImage.canvas.transform as RectTransform,Input.mousePosition,circularImage.canvas.worldCamera, out screenPoint);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(circularImage.canvas.transform as RectTransform,Input.mousePosition,circularImage.canvas.worldCamera, out localPoint);
 
             //position
-            screenPoint += (Vector2.up * 100.0f);
+            localPoint += (Vector2.up * 100.0f);
 
-            circularImage.rectTransform.anchoredPosition = screenPoint;
+            circularImage.rectTransform.anchoredPosition = localPoint;
 
             // Order matters. The null check guards the dereferences, and CheckIfMovable writes
             // errorMentioned only while the button is held and a block was hit. Otherwise the

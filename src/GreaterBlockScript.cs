@@ -48,11 +48,10 @@ public class GreaterBlockScript : MonoBehaviour
     private ErrorMessageScript ems;
     private ScoreScript scoreScript;
 
-    [SerializeField]
     private void Start()
     {
         // Only obstacle and bridge groups get arrow UI; for other groups the arrow fields stay
-        // null and the arrow methods check them before use.
+        // null. The hiding and blinking methods check them before use; showing does not.
         if((blockScriptList[0] != null && blockScriptList[0] is MoveableObstacleScript) || blockScriptList[0] is BridgeScript)
         {
             arrowsUI = transform.FindChildByRecursive("ArrowCanvas") as RectTransform;
@@ -161,7 +160,7 @@ public class GreaterBlockScript : MonoBehaviour
     /// </summary>
     public void MakeArrowsBlink(float xDirection, float zDirection)
     {
-        MakeArrowsBlink((int)Mathf.RoundToInt(xDirection), (int)Mathf.RoundToInt(zDirection));
+        MakeArrowsBlink(Mathf.RoundToInt(xDirection), Mathf.RoundToInt(zDirection));
     }
 
     public void TiltModel(int xDirection, int zDirection)
@@ -228,9 +227,9 @@ public class GreaterBlockScript : MonoBehaviour
     /// An arrow shows only if the player's row or column lines up with the group on that axis and
     /// every tile can enter the next tile that way.
     /// </summary>
-    public void MakeArrowsAppear(bool b, int xPositionInGridOfPlayer, int zPositionInGridOfPlayer)
+    public void MakeArrowsAppear(bool show, int xPositionInGridOfPlayer, int zPositionInGridOfPlayer)
     {
-        if(b)
+        if(show)
         {
             // i values 1, 2, 3 map to right, left, up, and 0 falls through to down, the same
             // numbering as switchCase in MoveGreaterBlock.
@@ -239,45 +238,45 @@ public class GreaterBlockScript : MonoBehaviour
                 int x = 0;
                 int z = 0;
                 GameObject arrow = null;
-                bool b1 = false;
+                bool isAlignedWithPlayer = false;
                 switch (i)
                 {
                     case 1:
                         x = 1;
                         arrow = rightArrow;
-                        b1 = ContainszPositionInGrid(zPositionInGridOfPlayer);
+                        isAlignedWithPlayer = ContainszPositionInGrid(zPositionInGridOfPlayer);
                         break;
                     case 2:
                         x = -1;
                         arrow = leftArrow;
-                        b1 = ContainszPositionInGrid(zPositionInGridOfPlayer);
+                        isAlignedWithPlayer = ContainszPositionInGrid(zPositionInGridOfPlayer);
                         break;
                     case 3:
                         z = 1;
                         arrow = upArrow;
-                        b1 = ContainsxPositionInGrid(xPositionInGridOfPlayer);
+                        isAlignedWithPlayer = ContainsxPositionInGrid(xPositionInGridOfPlayer);
                         break;
                     default:
                         z = -1;
                         arrow = downArrow;
-                        b1 = ContainsxPositionInGrid(xPositionInGridOfPlayer);
+                        isAlignedWithPlayer = ContainsxPositionInGrid(xPositionInGridOfPlayer);
                         break;
                 }
 
-                bool b2 = false;
+                bool isBlocked = false;
 
                 foreach(BlockScript bs in blockScriptList)
                 {
                     // Stops at the first tile that cannot enter, so one blocked tile hides the
                     // arrow for the whole group.
-                    b2 = !bs.canEnterTile(x, z);
-                    if(b2)
+                    isBlocked = !bs.canEnterTile(x, z);
+                    if(isBlocked)
                     {
                         break;
                     }
                 }
 
-                if (!b2 && b1)
+                if (!isBlocked && isAlignedWithPlayer)
                 {
                     arrow.SetActive(true);
                 }
@@ -377,11 +376,11 @@ public class GreaterBlockScript : MonoBehaviour
     /// </summary>
     public BlockScript BlockScriptOnSameAxis(BlockScript bs)
     {
-        foreach(BlockScript b in blockScriptList)
+        foreach(BlockScript block in blockScriptList)
         {
-            if(b.xPositionInGrid == bs.xPositionInGrid || b.zPositionInGrid == bs.zPositionInGrid)
+            if(block.xPositionInGrid == bs.xPositionInGrid || block.zPositionInGrid == bs.zPositionInGrid)
             {
-                return b;
+                return block;
             }
         }
         return null;
@@ -389,11 +388,11 @@ public class GreaterBlockScript : MonoBehaviour
 
     public BlockScript BlockScriptOnSameAxis(int xPositionInGridOfPlayer, int zPositionInGridOfPlayer)
     {
-        foreach (BlockScript b in blockScriptList)
+        foreach (BlockScript block in blockScriptList)
         {
-            if (b.xPositionInGrid == xPositionInGridOfPlayer || b.zPositionInGrid == zPositionInGridOfPlayer)
+            if (block.xPositionInGrid == xPositionInGridOfPlayer || block.zPositionInGrid == zPositionInGridOfPlayer)
             {
-                return b;
+                return block;
             }
         }
         return null;
@@ -517,28 +516,28 @@ public class GreaterBlockScript : MonoBehaviour
         // cannot enter, or at an invalid laser result.
         while (tilemap.WithinRangeOfTileMapArray(xPositionInGrid + xDirection, zPositionInGrid + zDirection))
         {
-            bool b = false;
+            bool isBlocked = false;
             foreach (BlockScript bs in blockScriptList)
             {
-                b = !bs.canEnterTile(xDirection, zDirection, out errorMentioned);
-                if (b)
+                isBlocked = !bs.canEnterTile(xDirection, zDirection, out errorMentioned);
+                if (isBlocked)
                 {
                     break;
                 }
             }
 
-            if (!b)
+            if (!isBlocked)
             {
                 //Deactivate all lasers
                 foreach (LaserScript laserScript in laserScripts)
                 {
                     laserScript.SpreadLaser(laserScript.xPositionInGrid, laserScript.zPositionInGrid, laserScript.GetRotation(), false);
                 }
-                foreach (LaserSwitchScript laserPlatformScript in laserSwitchScripts)
+                foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts)
                 {
                     // Lasers are switched off before the grid changes, so each platform reads only
                     // the laser count left on its floor tile.
-                    laserPlatformScript.TriggerPlatform(tilemap.GetFloorGrid()[laserPlatformScript.xPositionInGrid, laserPlatformScript.zPositionInGrid].lasers.Count > 0);
+                    laserSwitchScript.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitchScript.xPositionInGrid, laserSwitchScript.zPositionInGrid].lasers.Count > 0);
                 }
 
                 foreach (BlockScript bs in blockScriptList)
@@ -598,9 +597,9 @@ public class GreaterBlockScript : MonoBehaviour
                         {
                             ls.SpreadLaser(ls.xPositionInGrid, ls.zPositionInGrid, ls.GetRotation(), false);
                         }
-                        foreach (LaserSwitchScript lps in laserSwitchScripts)
+                        foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts)
                         {
-                            lps.TriggerPlatform(tilemap.GetFloorGrid()[lps.xPositionInGrid, lps.zPositionInGrid].lasers.Count > 0);
+                            laserSwitchScript.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitchScript.xPositionInGrid, laserSwitchScript.zPositionInGrid].lasers.Count > 0);
                         }
 
                         // Rolls back to the position held before the whole slide, not one step, so
@@ -628,9 +627,9 @@ public class GreaterBlockScript : MonoBehaviour
                         {
                             ls.SpreadLaser(ls.xPositionInGrid, ls.zPositionInGrid, ls.GetRotation(), true);
                         }
-                        foreach (LaserSwitchScript lps in laserSwitchScripts)
+                        foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts)
                         {
-                            lps.TriggerPlatform(tilemap.GetFloorGrid()[lps.xPositionInGrid, lps.zPositionInGrid].lasers.Count > 0);
+                            laserSwitchScript.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitchScript.xPositionInGrid, laserSwitchScript.zPositionInGrid].lasers.Count > 0);
                         }
                         invalidMove = true;
                         break;
@@ -652,9 +651,9 @@ public class GreaterBlockScript : MonoBehaviour
                             {
                                 ls.SpreadLaser(ls.xPositionInGrid, ls.zPositionInGrid, ls.GetRotation(), false);
                             }
-                            foreach (LaserSwitchScript lps in laserSwitchScripts)
+                            foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts)
                             {
-                                lps.TriggerPlatform(tilemap.GetFloorGrid()[lps.xPositionInGrid, lps.zPositionInGrid].lasers.Count > 0);
+                                laserSwitchScript.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitchScript.xPositionInGrid, laserSwitchScript.zPositionInGrid].lasers.Count > 0);
                             }
 
                             UpdateVariables(originalXPosition, yPositionInGrid, originalZPosition);
@@ -679,9 +678,9 @@ public class GreaterBlockScript : MonoBehaviour
                             {
                                 ls.SpreadLaser(ls.xPositionInGrid, ls.zPositionInGrid, ls.GetRotation(), true);
                             }
-                            foreach (LaserSwitchScript lps in laserSwitchScripts)
+                            foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts)
                             {
-                                lps.TriggerPlatform(tilemap.GetFloorGrid()[lps.xPositionInGrid, lps.zPositionInGrid].lasers.Count > 0);
+                                laserSwitchScript.TriggerPlatform(tilemap.GetFloorGrid()[laserSwitchScript.xPositionInGrid, laserSwitchScript.zPositionInGrid].lasers.Count > 0);
                             }
                             invalidMove = true;
                             break;
@@ -812,11 +811,11 @@ public class GreaterBlockScript : MonoBehaviour
         }
 
         //reactivate all platforms
-        foreach (LaserSwitchScript laserPlatformScript in laserSwitchScripts)
+        foreach (LaserSwitchScript laserSwitchScript in laserSwitchScripts)
         {
             // Every synced platform is refreshed, even after a rejected move, so it matches the
             // laser state left at the end.
-            laserPlatformScript.syncedPlatform.MovePlatform();
+            laserSwitchScript.syncedPlatform.MovePlatform();
         }
 
         tilemap.isObstacleOrBridgeMoving = false;

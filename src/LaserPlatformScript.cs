@@ -34,9 +34,9 @@ public class LaserPlatformScript : BlockScript
         return switchPlatformNumber;
     }
 
-    public void ChangeCanStandOn(bool b)
+    public void ChangeCanStandOn(bool standable)
     {
-        canStandOn = b;
+        canStandOn = standable;
     }
 
     public void MovePlatform()
@@ -54,7 +54,7 @@ public class LaserPlatformScript : BlockScript
         {
             lastPlayedAC = MundoSound.Play(stepOffSwitch);
             // Lowering waits 0.2 seconds so the release sound leads the motion; the lambda
-            // captures a copy of localPos with y set to 0. A platform raised again in the meantime
+            // sets y to 0 on the position read here. A platform raised again in the meantime
             // stays up.
             Delay(0.2f, () => 
             {

@@ -183,7 +183,7 @@ public class LaserScript : BlockScript
     /// <summary>
     /// Pass in own x and z position
     /// </summary>
-    public void SpreadLaser(int currentX, int currentZ, int rotation, bool b)
+    public void SpreadLaser(int currentX, int currentZ, int rotation, bool isSpreading)
     {
         // run this laser script in this game object's transform position and also take in account the direction it is facing
         // if the laser spreads from one block scrip to another,
@@ -203,9 +203,9 @@ public class LaserScript : BlockScript
                     lineRendPosition.x = currentX - 3.5f;
                     lineRendPosition.y = transform.position.y + 0.5f;
                     lineRendPosition.z = i - 3.5f;
-                    // When b is true the beam is laid down: floor tiles gain this laser and
-                    // laserSwitchScript ends as the switch hit, or null.
-                    if (b == true)
+                    // When isSpreading is true the beam is laid down: floor tiles gain this laser
+                    // and laserSwitchScript ends as the switch hit, or null.
+                    if (isSpreading == true)
                     {
                         if (tilemap.GetPlayGrid()[currentX, i] == null || tilemap.GetPlayGrid()[currentX, i] == this)
                         {
@@ -254,7 +254,7 @@ public class LaserScript : BlockScript
                         if (tilemap.GetPlayGrid()[currentX, i] != null && tilemap.GetPlayGrid()[currentX, i] is MirrorScript temp)
                         {
                             // recursion
-                            SpreadLaser(currentX, i, temp.GetAppropriateReflection(rotation), b);
+                            SpreadLaser(currentX, i, temp.GetAppropriateReflection(rotation), isSpreading);
                         }
                     }
                 }
@@ -267,7 +267,7 @@ public class LaserScript : BlockScript
                     lineRendPosition.y = transform.position.y + 0.5f;
                     lineRendPosition.z = currentZ - 3.5f;
 
-                    if (b == true)
+                    if (isSpreading == true)
                     {
                         if (tilemap.GetPlayGrid()[i, currentZ] == null || tilemap.GetPlayGrid()[i, currentZ] == this)
                         {
@@ -306,7 +306,7 @@ public class LaserScript : BlockScript
                         RemoveLasers(tilemap.GetFloorGrid()[i, currentZ]);
                         if (tilemap.GetPlayGrid()[i, currentZ] != null && tilemap.GetPlayGrid()[i, currentZ] is MirrorScript temp)
                         {
-                            SpreadLaser(i, currentZ, temp.GetAppropriateReflection(rotation), b);
+                            SpreadLaser(i, currentZ, temp.GetAppropriateReflection(rotation), isSpreading);
                         }
                     }
                 }
@@ -319,7 +319,7 @@ public class LaserScript : BlockScript
                     lineRendPosition.y = transform.position.y + 0.5f;
                     lineRendPosition.z = i - 3.5f;
 
-                    if (b == true)
+                    if (isSpreading == true)
                     {
                         if (tilemap.GetPlayGrid()[currentX, i] == null || tilemap.GetPlayGrid()[currentX, i] == this)
                         {
@@ -359,7 +359,7 @@ public class LaserScript : BlockScript
                         if (tilemap.GetPlayGrid()[currentX, i] != null && tilemap.GetPlayGrid()[currentX, i] is MirrorScript temp)
                         {
                             // recursion
-                            SpreadLaser(currentX, i, temp.GetAppropriateReflection(rotation), b);
+                            SpreadLaser(currentX, i, temp.GetAppropriateReflection(rotation), isSpreading);
                         }
                     }
                 }
@@ -372,7 +372,7 @@ public class LaserScript : BlockScript
                     lineRendPosition.y = transform.position.y + 0.5f;
                     lineRendPosition.z = currentZ - 3.5f;
 
-                    if (b == true)
+                    if (isSpreading == true)
                     {
                         if (tilemap.GetPlayGrid()[i, currentZ] == null || tilemap.GetPlayGrid()[i, currentZ] == this)
                         {
@@ -411,7 +411,7 @@ public class LaserScript : BlockScript
                         RemoveLasers(tilemap.GetFloorGrid()[i, currentZ]);
                         if (tilemap.GetPlayGrid()[i, currentZ] != null && tilemap.GetPlayGrid()[i, currentZ] is MirrorScript temp)
                         {
-                            SpreadLaser(i, currentZ, temp.GetAppropriateReflection(rotation), b);
+                            SpreadLaser(i, currentZ, temp.GetAppropriateReflection(rotation), isSpreading);
                         }
                     }
                 }
@@ -423,7 +423,7 @@ public class LaserScript : BlockScript
                     lineRendPosition.x = currentX - 3.5f;
                     lineRendPosition.y = transform.position.y + 0.5f;
                     lineRendPosition.z = i - 3.5f;
-                    if (b == true)
+                    if (isSpreading == true)
                     {
                         if (tilemap.GetPlayGrid()[currentX, i] == null || tilemap.GetPlayGrid()[currentX, i] == this)
                         {
@@ -463,7 +463,7 @@ public class LaserScript : BlockScript
                         if (tilemap.GetPlayGrid()[currentX, i] != null && tilemap.GetPlayGrid()[currentX, i] is MirrorScript temp)
                         {
                             // recursion
-                            SpreadLaser(currentX, i, temp.GetAppropriateReflection(rotation), b);
+                            SpreadLaser(currentX, i, temp.GetAppropriateReflection(rotation), isSpreading);
                         }
                     }
                 }
@@ -477,7 +477,7 @@ public class LaserScript : BlockScript
         laserPositions.Add(lineRendPosition);
         // Lines are only drawn when spreading; on removal the positions are still built but
         // dropped.
-        if (b == true)
+        if (isSpreading == true)
         {
             DrawLine(laserPositions);
         }

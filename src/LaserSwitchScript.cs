@@ -74,17 +74,14 @@ public class LaserSwitchScript : BlockScript
         // Find synced platform based on number...
 
         // Search list of "platforms"
-        foreach (LaserPlatformScript x in platforms)
+        foreach (LaserPlatformScript platform in platforms)
         {
-            unchecked
+            if (platform.GetSwitchPlatformNumber() == switchPlatformNumber)
             {
-                if (x.GetSwitchPlatformNumber() == switchPlatformNumber)
-                {
-                    syncedPlatform = x;
-                    // Find the platform script that has the equivalent switch platform number
-                    // and tell that platform what object managers this...
-                    syncedPlatform.linkedSwitch = this;
-                }
+                syncedPlatform = platform;
+                // Find the platform script that has the equivalent switch platform number
+                // and tell that platform what object managers this...
+                syncedPlatform.linkedSwitch = this;
             }
         }
     }
@@ -93,19 +90,19 @@ public class LaserSwitchScript : BlockScript
     /// true makes the platform standable and uses material index 1; false uses index 0. Needs
     /// syncedPlatform set, or this throws.
     /// </summary>
-    public void TriggerPlatform(bool b)
+    public void TriggerPlatform(bool isHitByLaser)
     {
-        syncedPlatform.ChangeCanStandOn(b);
+        syncedPlatform.ChangeCanStandOn(isHitByLaser);
         int index = 0;
 
-        if (b == true)
+        if (isHitByLaser == true)
         {
             index = 1;
         }
 
-        foreach (SwitchMaterialsScript x in switchMaterialScripts)
+        foreach (SwitchMaterialsScript switchMaterialScript in switchMaterialScripts)
         {
-            x.SwitchMaterial(index);
+            switchMaterialScript.SwitchMaterial(index);
         }
     }
 }

@@ -202,22 +202,22 @@ public class NewControlsScript : MonoBehaviour
     void Update()
     {
         // This is never changed, so the arrow checks below compare activeSelf against true.
-        bool shouldWhileBreak = true;
+        bool lookFor = true;
 
         //if the player is using the phone, and the tilemap is not looking at the obstacles
         if (Input.touchCount > 0 && !tilemap.isObstacleOrBridgeMoving)
         {
-            TouchPhase touch = Input.GetTouch(0).phase;
+            TouchPhase touchPhase = Input.GetTouch(0).phase;
 
-            int layerBit = LayerMask.NameToLayer("MoveableObjects"), 
-                cubeBit = LayerMask.NameToLayer("Cube"),
-                tutorialBit = LayerMask.NameToLayer("Tutorial");
+            int moveableObjectsLayer = LayerMask.NameToLayer("MoveableObjects"), 
+                cubeLayer = LayerMask.NameToLayer("Cube"),
+                tutorialLayer = LayerMask.NameToLayer("Tutorial");
 
             // Shifting each layer index into its bit builds a mask that hits movable objects,
             // cubes and tutorial objects together.
-            int layerBitMask = (1 << layerBit) | (1 << cubeBit) | (1 << tutorialBit); //convert from index to meaningful value
+            int layerBitMask = (1 << moveableObjectsLayer) | (1 << cubeLayer) | (1 << tutorialLayer); //convert from index to meaningful value
             //Determine the touch phase in this frame.
-            switch (touch)
+            switch (touchPhase)
             {
                 case TouchPhase.Began:
 
@@ -336,7 +336,7 @@ public class NewControlsScript : MonoBehaviour
         //Execute code for each state.
         switch (state)
         {
-            // Each state runs for one frame: Enter does the setup once and then hands over to
+            // Enter runs for one frame: it does the setup once and then hands over to
             // Update, which runs until the finger lifts.
             case State.MoveableObjectDetectedOnEnter:
                 //Move state to 
@@ -355,7 +355,7 @@ public class NewControlsScript : MonoBehaviour
                     BlockScript bs = blockscriptToMove.greaterBlockScript.BlockScriptOnSameAxis(playerScript);
                     Vector3 vec = Vector3.up; //y coördinate is the player height so only altering the x and z.
                     // For example, a block at grid (5,2) gives the aim point (1.5, 1, -1.5).
-                    vec.x = bs.xPositionInGrid - 3.5f; //-3.5f because the player's position in grid is 0.5f more than the the block's position in grid.
+                    vec.x = bs.xPositionInGrid - 3.5f; //-3.5f turns the grid cell into a world position on the board centred on the origin.
                     vec.z = bs.zPositionInGrid - 3.5f; //Same as above.
 
                     //For length of the three. The player has to be looking at the block.
@@ -403,10 +403,10 @@ public class NewControlsScript : MonoBehaviour
                     float zDirection = 0; //0 indicates that the block will not move when z of the vector here is negative.
 
                     //Make sure the arrow is not false
-                    bool isLeftArrowActive = blockscriptToMove.greaterBlockScript.TheLeftArrow() != null && blockscriptToMove.greaterBlockScript.TheLeftArrow().activeSelf == shouldWhileBreak;
-                    bool isRightArrowActive = blockscriptToMove.greaterBlockScript.TheRightArrow() != null && blockscriptToMove.greaterBlockScript.TheRightArrow().activeSelf == shouldWhileBreak;
-                    bool isDownArrowActive = blockscriptToMove.greaterBlockScript.TheDownArrow() != null && blockscriptToMove.greaterBlockScript.TheDownArrow().activeSelf == shouldWhileBreak;
-                    bool isUpArrowActive = blockscriptToMove.greaterBlockScript.TheUpArrow() != null && blockscriptToMove.greaterBlockScript.TheUpArrow().activeSelf == shouldWhileBreak;
+                    bool isLeftArrowActive = blockscriptToMove.greaterBlockScript.TheLeftArrow() != null && blockscriptToMove.greaterBlockScript.TheLeftArrow().activeSelf == lookFor;
+                    bool isRightArrowActive = blockscriptToMove.greaterBlockScript.TheRightArrow() != null && blockscriptToMove.greaterBlockScript.TheRightArrow().activeSelf == lookFor;
+                    bool isDownArrowActive = blockscriptToMove.greaterBlockScript.TheDownArrow() != null && blockscriptToMove.greaterBlockScript.TheDownArrow().activeSelf == lookFor;
+                    bool isUpArrowActive = blockscriptToMove.greaterBlockScript.TheUpArrow() != null && blockscriptToMove.greaterBlockScript.TheUpArrow().activeSelf == lookFor;
 
                     if (isLeftArrowActive || isRightArrowActive)
                     {

@@ -70,8 +70,8 @@ public class PathfindingScript : MonoBehaviour
         if(bs is PlatformScript) //if the floor tile has a platform, then we need to take into consideration whether the platform is on the same parity as the switch
         {
             PlatformScript platform = (PlatformScript)bs;
-            BlockScript bs2 = tilemap.GetPlayGrid()[platform.linkedSwitch.xPositionInGrid, platform.linkedSwitch.zPositionInGrid]; //get switch from playgrid
-            if(bs2 == null || bs2 is PlayerScript) //if the switch does not exist or if the switch is the player, then this tile is invalid
+            BlockScript switchOccupant = tilemap.GetPlayGrid()[platform.linkedSwitch.xPositionInGrid, platform.linkedSwitch.zPositionInGrid]; //get the block on the switch from playgrid
+            if(switchOccupant == null || switchOccupant is PlayerScript) //if no block is on the switch or the block is the player, then this tile is invalid
             {
                 return false;
             }

@@ -40,12 +40,12 @@ public class PlatformScript : BlockScript
     /// <summary>
     /// Delimits whether the platform can be walked upon or not.
     /// </summary>
-    /// <param name="b"></param>
-    public void ChangeCanStandOn(bool b)
+    /// <param name="standable"></param>
+    public void ChangeCanStandOn(bool standable)
     {
         Vector3 v3 = transform.localPosition;
-        canStandOn = b;
-        if (b)
+        canStandOn = standable;
+        if (standable)
         {
             // When raised to y = 0.85 the platform sits level as a bridge; it drops back to 0
             // after a 0.2 second delay.

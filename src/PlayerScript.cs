@@ -129,22 +129,22 @@ public class PlayerScript : BlockScript
     {
         // Particle lifetime scales with beam length: a distance of 20 with the default offset of
         // 0.1 gives a lifetime of 2 seconds.
-        foreach (ParticleSystem x in beamParticleSystem)
+        foreach (ParticleSystem beamParticles in beamParticleSystem)
         {
             // Particle modules are struct wrappers that write through to the system, so assigning
             // through this copy takes effect.
-            var main = x.main;
+            var main = beamParticles.main;
 
             if (!isActive)
             {
                 // Turning the beam off removes live particles at once instead of letting them
                 // expire.
-                x.Clear();
+                beamParticles.Clear();
             }
 
             main.startLifetime = distance * beamDistanceOffset;
 
-            var emission = x.emission;
+            var emission = beamParticles.emission;
             emission.enabled = isActive;
         }
     }
@@ -157,9 +157,9 @@ public class PlayerScript : BlockScript
     {
         // Scale 0 hides the model without deactivating it. The teleport animator is enabled only
         // while the model is hidden.
-        int i = isActive ? 1 : 0;
+        int scale = isActive ? 1 : 0;
         teleportAnimator.enabled = isActive ? false : true;
-        CharacterModel.transform.localScale = new Vector3(i, i, i);
+        CharacterModel.transform.localScale = new Vector3(scale, scale, scale);
     }
 
     /// <summary>
@@ -185,7 +185,7 @@ public class PlayerScript : BlockScript
 
         if (!tilemap.isObstacleOrBridgeMoving)
         {
-            // This local shadows the inherited canMove field, which this method leaves unchanged.
+            // This local shadows the inherited canMove property, which this method leaves unchanged.
             bool canMove = true;
             
             // Leaving a switch is refused while the cell of its synced platform is occupied in the
@@ -194,8 +194,8 @@ public class PlayerScript : BlockScript
             
             if (currFloorGrid is SwitchScript)
             {
-                SwitchScript z = currFloorGrid as SwitchScript;
-                if (tilemap.GetPlayGrid()[z.syncedPlatform.xPositionInGrid, z.syncedPlatform.zPositionInGrid] != null)
+                SwitchScript switchScript = currFloorGrid as SwitchScript;
+                if (tilemap.GetPlayGrid()[switchScript.syncedPlatform.xPositionInGrid, switchScript.syncedPlatform.zPositionInGrid] != null)
                 {
                     canMove = false;
                 }
@@ -248,8 +248,6 @@ public class PlayerScript : BlockScript
     /// <param name="zClickedOn">z position of Obstacle to move</param>
     public void PushPullBlocks(BlockScript initialBlockScript, int xClickedOn, int zClickedOn)
     {
-        string errorMessage = string.Empty;
-
         int xDiff = initialBlockScript.xPositionInGrid - this.xPositionInGrid;
         int zDiff = initialBlockScript.zPositionInGrid - this.zPositionInGrid;
 
@@ -318,10 +316,10 @@ public class PlayerScript : BlockScript
     }
 
     /// <summary>
-    /// This will return the nearest obstacle and the tiles inbetween the player and the obstacle.
+    /// This will return the nearest obstacle in the given direction.
     /// </summary>
     /// <param name="switchCase">The direction in which to check from the player's current position</param>
-    /// <returns>Returns the obstacle and the tiles inbetween the player and the obstacle</returns>
+    /// <returns>Returns the obstacle, or null if there is none</returns>
     public BlockScript GetNearestMoveableObstacle(int switchCase)
     {
         // RIGHT is +x, LEFT is -x and FORWARD is +z. Any other value scans -z.
@@ -348,7 +346,6 @@ public class PlayerScript : BlockScript
         // The first occupied cell is returned whatever its type; movability is not checked here.
         int i = 0;
         BlockScript initialBlockScript = null;
-        BlockScript currBlockScript = null;
 
         while (tilemap.WithinRangeOfTileMapArray(xPositionInGrid + i * xMul, zPositionInGrid + i * zMul))
         {
@@ -366,10 +363,10 @@ public class PlayerScript : BlockScript
     }
 
     /// <summary>
-    /// This will return the nearest bridges and the tiles inbetween the player and the bridges.
+    /// This will return the bridges in the given direction.
     /// </summary>
     /// <param name="switchCase">The direction in which to check from the player's current position</param>
-    /// <returns>Returns the bridges and the tiles inbetween the player and the bridges</returns>
+    /// <returns>Returns the bridges, nearest first</returns>
     public List<BlockScript> GetBridges(int switchCase)
     {
         // Unlike the obstacle scan this does not stop at the first hit. It collects every bridge
@@ -528,9 +525,9 @@ public class PlayerScript : BlockScript
 
         List<BlockScript> allRelevantBlockScripts = GetAllRelevantBlockScriptsAtCurrentPosition();
 
-        foreach (BlockScript blocks in allRelevantBlockScripts)
+        foreach (BlockScript relevantBlock in allRelevantBlockScripts)
         {
-            blocks.IdentifyAsMoveable(true);
+            relevantBlock.IdentifyAsMoveable(true);
         }
 
         #endregion

@@ -7,8 +7,7 @@ public class RaycastDetectionBlockScript : MonoBehaviour {
         // A layer named "Cube" must exist in the project's layer settings.
         gameObject.layer = LayerMask.NameToLayer("Cube");
 
-        Vector3 localScale = new Vector3(5.0f, 1.0f, 5.0f);
-        transform.localScale = localScale;
+        transform.localScale = new Vector3(5.0f, 1.0f, 5.0f);
 	}
 	
 	// Update is called once per frame

@@ -94,9 +94,9 @@ public class SwitchScript : BlockScript
 
         base.Start();
 
-        foreach(ParticleSystem x in highlights)
+        foreach(ParticleSystem highlight in highlights)
         {
-            x.Stop();
+            highlight.Stop();
         }
 
         // base.Start() runs first so the grid position is set before this check. If the cell is
@@ -111,12 +111,12 @@ public class SwitchScript : BlockScript
     /// </summary>
     public void RelinkSwitch()
     {
-        foreach(PlatformScript w in FindObjectsOfType<PlatformScript>())
+        foreach(PlatformScript platform in FindObjectsOfType<PlatformScript>())
         {
             // If several platforms share the number, the last one found wins.
-            if(w.GetSwitchPlatformNumber() == switchPlatformNumber)
+            if(platform.GetSwitchPlatformNumber() == switchPlatformNumber)
             {
-                syncedPlatform = w;
+                syncedPlatform = platform;
                 syncedPlatform.linkedSwitch = this;
             }
         }
@@ -124,8 +124,8 @@ public class SwitchScript : BlockScript
     /// <summary>
     /// Trigger playing/ reverse play animations of switch. Also able to toggle the nearest desired platform
     /// </summary>
-    /// <param name="b">Whether to negate all possible effects on the platform, including keeping the platform open or closed</param>
-    public void TriggerPlatform(bool b)
+    /// <param name="pressed">Whether the switch is pressed, which also lets the synced platform be stood on</param>
+    public void TriggerPlatform(bool pressed)
     {
         // The previous clip is stopped so the press and release sounds never overlap.
         if (lastPlayedAC != null && lastPlayedAC.isPlaying)
@@ -133,15 +133,15 @@ public class SwitchScript : BlockScript
             lastPlayedAC.Stop();
         }
 
-        if (b)
+        if (pressed)
         {
             // Pressed means local y 0; release returns the button to the captured original height.
             switchButton.DOLocalMoveY(0, duration);
             lastPlayedAC = MundoSound.Play(stepOnSwitch);
 
-            foreach (ParticleSystem x in highlights)
+            foreach (ParticleSystem highlight in highlights)
             {
-                x.Play();
+                highlight.Play();
             }
         }
         else
@@ -149,9 +149,9 @@ public class SwitchScript : BlockScript
             switchButton.DOLocalMoveY(originalYOfSwitchButton, duration);
             lastPlayedAC = MundoSound.Play(stepOffSwitch);
 
-            foreach (ParticleSystem x in highlights)
+            foreach (ParticleSystem highlight in highlights)
             {
-                x.Stop();
+                highlight.Stop();
             }
         }
 
@@ -163,7 +163,7 @@ public class SwitchScript : BlockScript
 
         if (syncedPlatform != null)
         {
-            syncedPlatform.ChangeCanStandOn(b);
+            syncedPlatform.ChangeCanStandOn(pressed);
         }
     }
 

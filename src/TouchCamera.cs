@@ -97,8 +97,6 @@ public class TouchCamera : MonoBehaviour {
             }
             else
             {
-                Vector2 screen = new Vector2(myCamera.pixelWidth, myCamera.pixelHeight);
-
                 Vector2[] newTouchPositions = {
                 Input.GetTouch(0).position,
                 Input.GetTouch(1).position
@@ -171,14 +169,14 @@ public class TouchCamera : MonoBehaviour {
     /// </summary>
     public void ForceZoomIn(UnityAction onComplete = null)
     {
-        Sequence s = DOTween.Sequence();
-        s.Append(Camera.main.DOOrthoSize(minZoom, zoomDuration));
+        Sequence sequence = DOTween.Sequence();
+        sequence.Append(Camera.main.DOOrthoSize(minZoom, zoomDuration));
         if (EffectCamera != null)
         {
             EffectCamera.transform.position = Camera.main.transform.position;
-            s.Append(EffectCamera.DOOrthoSize(minZoom, zoomDuration));
+            sequence.Append(EffectCamera.DOOrthoSize(minZoom, zoomDuration));
         }
-        s.AppendCallback(() => {
+        sequence.AppendCallback(() => {
             if (onComplete != null)
             {
                 onComplete();

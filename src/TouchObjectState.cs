@@ -38,11 +38,6 @@ public class TouchObjectState : ControlsStateMachineState
 		// player's axis; otherwise the state runs with none of them shown.
 		if(controlsStateMachineScript.theBlockScript.greaterBlockScript.BlockScriptOnSameAxis(controlsStateMachineScript.playerScript) != null)
 		{
-			BlockScript toMove = controlsStateMachineScript.theBlockScript.greaterBlockScript.BlockScriptOnSameAxis(controlsStateMachineScript.playerScript);
-			Vector3 scale = Vector3.up;
-			scale.x = toMove.xPositionInGrid - 3.5f;
-			scale.z = toMove.zPositionInGrid - 3.5f;
-
 			// Beam length is measured to the greater block's position, not to the touched block,
 			// while the player turns to face the touched block itself.
 			float distance = Vector3.Distance(controlsStateMachineScript.playerScript.gameObject.transform.position, controlsStateMachineScript.theBlockScript.greaterBlockScript.gameObject.transform.position);
