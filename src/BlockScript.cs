@@ -111,41 +111,41 @@ public class BlockScript : MonoBehaviour
 
     public void ActivateSwitchIfOnSwitch()
     {
-        SwitchScript s;
+        SwitchScript switchScript;
 
-        s = SwitchScriptUnderneath();
+        switchScript = SwitchScriptUnderneath();
 
-        if (s)
-            s.TriggerPlatform(true);
+        if (switchScript)
+            switchScript.TriggerPlatform(true);
     }
 
     public void DeactivateSwitchIfOnSwitch()
     {
-        SwitchScript s;
+        SwitchScript switchScript;
 
-        s = SwitchScriptUnderneath();
+        switchScript = SwitchScriptUnderneath();
 
-        if (s)
-            s.TriggerPlatform(false);
+        if (switchScript)
+            switchScript.TriggerPlatform(false);
     }
 
     public void ActivateActivatorIfOnActivator()
     {
-        ActivatorScript a;
+        ActivatorScript activator;
 
-        a = ActivatorScriptUnderneath();
+        activator = ActivatorScriptUnderneath();
 
-        if (a)
-            a.TriggerFabricator(true);
+        if (activator)
+            activator.TriggerFabricator(true);
     }
 
     public void DeactivateActivatorIfOnActivator()
     {
-        ActivatorScript a;
+        ActivatorScript activator;
 
-        a = ActivatorScriptUnderneath();
-        if (a)
-            a.TriggerFabricator(false);
+        activator = ActivatorScriptUnderneath();
+        if (activator)
+            activator.TriggerFabricator(false);
     }
 
     public ActivatorScript ActivatorScriptUnderneath()
@@ -158,11 +158,11 @@ public class BlockScript : MonoBehaviour
         }
         // Only the floor cell at this block's own x and z is checked; xLength and yLength play no
         // part.
-        BlockScript b = tilemap.GetFloorGrid()[xPositionInGrid, zPositionInGrid];
+        BlockScript floorBlock = tilemap.GetFloorGrid()[xPositionInGrid, zPositionInGrid];
 
-        if (b is ActivatorScript)
+        if (floorBlock is ActivatorScript)
         {
-            return (ActivatorScript)b;
+            return (ActivatorScript)floorBlock;
         }
 
         return null;
@@ -174,11 +174,11 @@ public class BlockScript : MonoBehaviour
         {
             tilemap = GameObject.Find("Tilemap").GetComponent<Tilemap>();
         }
-        BlockScript b = tilemap.GetFloorGrid()[xPositionInGrid, zPositionInGrid];
+        BlockScript floorBlock = tilemap.GetFloorGrid()[xPositionInGrid, zPositionInGrid];
 
-        if (b is SwitchScript)
+        if (floorBlock is SwitchScript)
         {
-            return (SwitchScript)b;
+            return (SwitchScript)floorBlock;
         }
 
         return null;
@@ -193,10 +193,10 @@ public class BlockScript : MonoBehaviour
     {
         // A block standing on a switch cannot move while anything occupies the play cell of that
         // switch's synced platform.
-        SwitchScript s = SwitchScriptUnderneath();
-        if (s)
+        SwitchScript switchScript = SwitchScriptUnderneath();
+        if (switchScript)
         {
-            if (tilemap.GetPlayGrid()[s.syncedPlatform.xPositionInGrid, s.syncedPlatform.zPositionInGrid] != null)
+            if (tilemap.GetPlayGrid()[switchScript.syncedPlatform.xPositionInGrid, switchScript.syncedPlatform.zPositionInGrid] != null)
             {
                 return false;
             }
@@ -212,10 +212,10 @@ public class BlockScript : MonoBehaviour
     public virtual bool CheckIfMovable(out string errorMentioned)
     {
         errorMentioned = string.Empty;
-        SwitchScript s = SwitchScriptUnderneath();
-        if (s)
+        SwitchScript switchScript = SwitchScriptUnderneath();
+        if (switchScript)
         {
-            if (tilemap.GetPlayGrid()[s.syncedPlatform.xPositionInGrid, s.syncedPlatform.zPositionInGrid] != null)
+            if (tilemap.GetPlayGrid()[switchScript.syncedPlatform.xPositionInGrid, switchScript.syncedPlatform.zPositionInGrid] != null)
             {
                 errorMentioned = "Invalid Move - Object on Platform";
                 return false;
@@ -253,9 +253,9 @@ public class BlockScript : MonoBehaviour
         if (floorBlock is PlatformScript)
         {
 
-            PlatformScript p = floorBlock as PlatformScript;
+            PlatformScript platform = floorBlock as PlatformScript;
             //Check if platform is triggered
-            if (greaterBlockScript.ContainsBlockScript(tilemap.GetPlayGrid()[p.linkedSwitch.xPositionInGrid, p.linkedSwitch.zPositionInGrid]))
+            if (greaterBlockScript.ContainsBlockScript(tilemap.GetPlayGrid()[platform.linkedSwitch.xPositionInGrid, platform.linkedSwitch.zPositionInGrid]))
             {
                 return false;
             }
@@ -306,9 +306,9 @@ public class BlockScript : MonoBehaviour
         if (floorBlock is PlatformScript)
         {
 
-            PlatformScript p = floorBlock as PlatformScript;
+            PlatformScript platform = floorBlock as PlatformScript;
             //Check if platform is triggered
-            if (greaterBlockScript.ContainsBlockScript(tilemap.GetPlayGrid()[p.linkedSwitch.xPositionInGrid, p.linkedSwitch.zPositionInGrid]))
+            if (greaterBlockScript.ContainsBlockScript(tilemap.GetPlayGrid()[platform.linkedSwitch.xPositionInGrid, platform.linkedSwitch.zPositionInGrid]))
             {
                 errorMentioned = "Invalid Move - Object is on switch that triggers platform";
                 return false;

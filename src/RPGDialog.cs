@@ -71,13 +71,13 @@ public class RPGDialog : MonoBehaviour {
         hasTextChanged = true;
     }
     
-    public void setText ( string s ) {
+    public void setText ( string text ) {
 
         mOffset = 0;
         currentLines = 0;
 
-        dialog.text = s;
-        mText = s;
+        dialog.text = text;
+        mText = text;
 
         isWriting = true;
 
