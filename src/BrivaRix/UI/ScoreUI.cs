@@ -46,9 +46,6 @@ namespace BrivaRix.UI
                     Button[] temp = endGameButtonGroup.GetComponentsInChildren<Button>();
                     if (temp.Length > 0)
                     {
-                        if (endGameButtonObject == null)
-                            endGameButtonObject = new List<Button>();
-
                         foreach (Button button in temp)
                         {
                             button.interactable = false;
@@ -65,9 +62,6 @@ namespace BrivaRix.UI
                     Button[] temp = endPreviewButtonGroup.GetComponentsInChildren<Button>();
                     if (temp.Length > 0)
                     {
-                        if (endPreviewButtonObject == null)
-                            endPreviewButtonObject = new List<Button>();
-
                         foreach (Button button in temp)
                         {
                             button.interactable = false;

@@ -57,9 +57,6 @@ namespace BrivaRix.UI {
                 tab.notificationBubble.DismissNotification();
             }
 
-            if (_notificationList == null)
-                _notificationList = new Dictionary<AssetType, Dictionary<string, int>>();
-
             // If the category is already recorded, the items passed in are ignored; the existing
             // entry is kept.
             if (!_notificationList.ContainsKey(category))
